@@ -1,0 +1,21 @@
+namespace ControllersWrapper
+{
+	public partial class CMenuItemWrapper
+	{
+		private unsafe ICMenuItem* iCMenuItem;
+		private unsafe IMenuItem* iMenuItem;
+
+		/// <summary>
+		/// Until this runs, the stored pointer is null and onClick passes null on.
+		/// </summary>
+		public unsafe void setIMenuItem(IMenuItem* _IMenuItem)
+		{
+			iMenuItem = _IMenuItem;
+		}
+
+		public unsafe void onClick()
+		{
+			onClick(iMenuItem);
+		}
+	}
+}

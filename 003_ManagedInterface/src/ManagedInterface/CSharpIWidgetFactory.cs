@@ -1,0 +1,23 @@
+namespace ManagedInterface
+{
+    public interface CSharpIWidgetFactory 
+    {
+
+        void initView();
+
+        void globalRefresh();
+
+        void refreshBox(string context);
+        
+        /// <summary>
+        /// Each factory method takes the native-side wrapper plus context, type and id strings.
+        /// </summary>
+        CSharpIButton createButton(ControllersWrapper.CButtonWrapper __unnamed000, string context, string typeOf, string id);
+
+        CSharpIEditBox createEditBox(ControllersWrapper.CEditBoxWrapper __unnamed000, string context, string typeOf, string id);
+
+        CSharpIDropDown createDropDown(ControllersWrapper.CDropDownWrapper __unnamed000, string context, string typeOf, string id);
+
+        CSharpIDropDownButton createDropDownButton(ControllersWrapper.CDropDownButtonWrapper __unnamed000, string context, string typeOf, string id);
+    }
+}
