@@ -1,0 +1,28 @@
+// The part of Internet Explorer that hosts the toolbar band, and no more: a browser window with the
+// band sited in it. Built as iexplore.exe and run under the process name iexplore (README).
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using BandObjectLib;
+
+static class Host
+{
+    [STAThread]
+    static void Main()
+    {
+        Application.EnableVisualStyles();
+        Form window = new Form();
+        window.Text = "Portail";
+        window.ClientSize = new Size(1100, 120);
+        WeldeTor.Toolbar band = new WeldeTor.Toolbar();
+        band.Dock = DockStyle.Top;
+        window.Controls.Add(band);
+        Explorer explorer = new Explorer();
+        explorer.HWND = window.Handle;
+        band.SetSite(explorer);
+        band.ShowDW(true);
+        Application.Run(window);
+        // The browser's process ends with its window, whatever threads the band left running.
+        Environment.Exit(0);
+    }
+}

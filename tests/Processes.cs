@@ -1,0 +1,9 @@
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    [CollectionDefinition("processes")]
+    public class ProcessesCollection { }
+}
