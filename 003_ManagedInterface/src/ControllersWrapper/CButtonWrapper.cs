@@ -16,5 +16,10 @@ namespace ControllersWrapper
 		{
 			return iCButton;
 		}
+
+		public unsafe void click()
+		{
+			iCButton->click();
+		}
 	}
 }

@@ -21,5 +21,15 @@ namespace ControllersWrapper
 		{
 			iCHttp = _ICHttp;
 		}
+
+		/// <summary>
+		/// The data is pinned only for this call, so it is copied before it goes on.
+		/// </summary>
+		public unsafe void onDone(string status, byte* data, int length)
+		{
+			byte[] copy = new byte[length];
+			System.Runtime.InteropServices.Marshal.Copy((System.IntPtr)data, copy, 0, length);
+			iCHttp->onDone(status, copy);
+		}
 	}
 }

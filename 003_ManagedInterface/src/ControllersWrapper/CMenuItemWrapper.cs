@@ -17,5 +17,15 @@ namespace ControllersWrapper
 		{
 			onClick(iMenuItem);
 		}
+
+		public unsafe void setICMenuItem(ICMenuItem* _ICMenuItem)
+		{
+			iCMenuItem = _ICMenuItem;
+		}
+
+		public unsafe void onClick(IMenuItem* _IMenuItem)
+		{
+			iCMenuItem->onClick(_IMenuItem);
+		}
 	}
 }

@@ -19,5 +19,10 @@ namespace ManagedInterface
         CSharpIDropDown createDropDown(ControllersWrapper.CDropDownWrapper __unnamed000, string context, string typeOf, string id);
 
         CSharpIDropDownButton createDropDownButton(ControllersWrapper.CDropDownButtonWrapper __unnamed000, string context, string typeOf, string id);
+
+        /// <summary>
+        /// The factory is also the popup factory of its view.
+        /// </summary>
+        CSharpIWebPopup createWebPopup();
     }
 }
