@@ -11,7 +11,6 @@ namespace Controls
   using System.Resources;
   using System.Threading;
   using WeldeTor;
-  using WeldeTor.Config;
   using ToolsCsharp;
 
   /*

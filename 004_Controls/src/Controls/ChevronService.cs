@@ -9,7 +9,6 @@ using System.Windows.Forms;
 
 
 using WeldeTor;
-using ThirdPartyWidget;
 using ToolsCsharp;
 
 

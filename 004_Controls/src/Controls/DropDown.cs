@@ -5,7 +5,6 @@ using ManagedInterface;
 using System;
 using System.Drawing;
 using WeldeTor;
-using WeldeTor.Config;
 using ToolsCsharp;
 
 namespace Controls
@@ -34,7 +33,7 @@ namespace Controls
     /*
      * Constructeur
      */
-    public DropDown(CDropDownWrapper _dropDownController, Toolbar _toolbar) : base(_toolbar)
+    public DropDown(CDropDownWrapper _dropDownController, Toolbar _toolbar, string _context, string _typeOf, string id) : base(_toolbar)
     {
       UltraDropDownButton dropDown = new UltraDropDownButton();
       dropDown.Style = SplitButtonDisplayStyle.PushButtonWithActiveDropDownButton;
@@ -53,6 +52,8 @@ namespace Controls
       dropDown.MouseEnterElement += new UIElementEventHandler(dropDown_MouseEnterElement);
 
       this.dropDownController = _dropDownController;
+      dropDown.PopupItem = new UltraPopupControlContainer { PopupControl = this.dropDownMenu.getMenuListView() };
+      Context = _context; this._typeOf = _typeOf; this.id = id;
       initialize(dropDown);
     }
 

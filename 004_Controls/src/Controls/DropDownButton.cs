@@ -9,7 +9,6 @@ namespace Controls
   using System.Drawing;
   using ToolsCsharp;
   using WeldeTor;
-  using WeldeTor.Config;
 
   /*
   * Sous classe de widget 
@@ -33,7 +32,7 @@ namespace Controls
     /*
      * Constructeur
      */
-    public DropDownButton(CDropDownWrapper _dropDownController, Toolbar _toolbar) : base(_toolbar)
+    public DropDownButton(CDropDownWrapper _dropDownController, Toolbar _toolbar, string _context, string _typeOf, string id) : base(_toolbar)
     {
       UltraDropDownButton dropDownButton = new UltraDropDownButton();
       dropDownButton.Style = SplitButtonDisplayStyle.PushButtonWithActiveDropDownButton;
@@ -54,6 +53,8 @@ namespace Controls
       dropDownButton.MouseEnterElement += new UIElementEventHandler(dropDownButton_MouseEnterElement);
 
       this.dropDownController = _dropDownController;
+      dropDownButton.PopupItem = new UltraPopupControlContainer { PopupControl = this.dropDownMenu.getMenuListView() };
+      Context = _context; this._typeOf = _typeOf; this.id = id;
       initialize(dropDownButton);
     }
 

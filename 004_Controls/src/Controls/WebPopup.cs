@@ -1,10 +1,6 @@
 using System;
 using System.Windows.Forms;
-using QuadaRel.ConfigurationSystem;
-using ButtonsFactory;
 using Infragistics.Win.UltraWinListView;
-using TLB;
-using Controllers;
 using ToolsCsharp;
 using Infragistics.Win.Misc;
 
@@ -14,7 +10,7 @@ namespace Controls
     /// A borderless, taskbar-less form hosting a WebBrowser, placed under the toolbar and hidden
     /// when another window takes the foreground (see PopupSpy).
     /// </summary>
-    public class WebPopup
+    public class WebPopup : ManagedInterface.CSharpIWebPopup
     {
         /// <summary>
         /// Delegates used to re-enter createAndShow and hide on the toolbar's UI thread.
@@ -313,7 +309,7 @@ namespace Controls
         /// Opens the settings popup: it unpushes any selected service button and marks the settings
         /// icon as the associated button.
         /// </summary>
-        public void showPreferences(string url, string postParams, bool grabFocus)
+        public void showPreferences(string url, string postParams, bool grabFocus, int viewID)
         {
             Log.logMessage("INOUT", "WebPopup::showPreferences");
             try

@@ -194,6 +194,39 @@ namespace Controls
             addWidget(editBox);
             return editBox;
         }
+
+        public CSharpIDropDown createDropDown(CDropDownWrapper _CDropDownWrapper, string context, string typeOf, string id)
+        {
+            DropDown d = new DropDown(_CDropDownWrapper, this.toolbar, context, typeOf, id);
+            addWidget(d);
+            return d;
+        }
+
+        public CSharpIDropDownButton createDropDownButton(CDropDownButtonWrapper _CDropDownButtonWrapper, string context, string typeOf, string id)
+        {
+            DropDownButton d = new DropDownButton(_CDropDownButtonWrapper, this.toolbar, context, typeOf, id);
+            addWidget(d);
+            return d;
+        }
+
+        /// <summary>
+        /// Crée une popup web de la vue et la confie au WebPopupManager ; sa fenêtre naît dans le
+        /// thread de la toolbar.
+        /// </summary>
+        public CSharpIWebPopup createWebPopup()
+        {
+            if (toolbar.needInvoke())
+                return (CSharpIWebPopup)toolbar.getInvoker().Invoke(new Func<CSharpIWebPopup>(createWebPopup));
+            WebPopup popup = new WebPopup(toolbar.viewID);
+            WebPopupManager.instance().addWebPopup(toolbar.viewID, popup);
+            return popup;
+        }
+
+        public WebPopup getWebPopup()
+        {
+            WebPopup popup = WebPopupManager.instance().getWebPopup(toolbar.viewID);
+            return popup != null ? popup : (WebPopup)createWebPopup();
+        }
       
         #endregion
 

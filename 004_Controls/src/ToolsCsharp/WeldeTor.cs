@@ -8,12 +8,7 @@ using System.Xml.Serialization;
 using System.Net;
 using System.Text.RegularExpressions;
 
-using ContextBrowserLib;
-using BasketAdminLib;
 using ControllersWrapper;
-using ThirdPartyWidget;
-using resources;
-using CommonTools;
 
 using Infragistics.Win.Misc;
 
@@ -26,7 +21,6 @@ using Microsoft.VisualBasic;
 
 using ToolsCsharp;
 
-using PluginSearch;
 using Infragistics.Shared;
 
 

@@ -1,5 +1,4 @@
 using System;
-using SearchWebAccess;
 using System.Threading;
 using System.Diagnostics;
 using System.Windows.Forms;
