@@ -2,6 +2,7 @@
 // band sited in it. Built as iexplore.exe and run under the process name iexplore (README).
 using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using BandObjectLib;
 
@@ -22,7 +23,11 @@ static class Host
         band.SetSite(explorer);
         band.ShowDW(true);
         Application.Run(window);
-        // The browser's process ends with its window, whatever threads the band left running.
-        Environment.Exit(0);
+        // The browser's process ends with its window, whatever threads the band left waiting.
+        Console.Out.Flush();
+        _exit(0);
     }
+
+    [DllImport("libc")]
+    static extern void _exit(int status);
 }

@@ -86,7 +86,7 @@ namespace RemotingSample
         {
             Process currentprocess = Process.GetCurrentProcess();
 
-            Process[] processesCount = Process.GetProcesses();
+            Process[] processesCount = Process.GetProcessesByName(currentprocess.ProcessName);
             foreach (Process p in processesCount)
             {
                 if (currentprocess.Id != p.Id)

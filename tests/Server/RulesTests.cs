@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Server
 {
-    [Collection("processes")]
+    [Collection("1 server")]
     public class ServerRulesTests
     {
         [Fact]

@@ -28,9 +28,13 @@ namespace Tests.Server
             string dir = Path.Combine(Path.GetTempPath(), "browser" + Process.GetCurrentProcess().Id);
             Directory.CreateDirectory(dir);
             string exe = Path.Combine(dir, "iexplore");
-            if (!File.Exists(exe)) File.Copy("/bin/sleep", exe);
+            if (!File.Exists(exe)) File.Copy("/bin/sh", exe);
             Process.Start("chmod", "+x " + exe).WaitForExit();
-            return Process.Start(exe, "600");
+            // It waits on its input, so it ends with this process, however this one ends.
+            ProcessStartInfo info = new ProcessStartInfo(exe, "-c \"read x\"");
+            info.UseShellExecute = false;
+            info.RedirectStandardInput = true;
+            return Process.Start(info);
         }
 
         public static Process Start()

@@ -7,11 +7,17 @@ using Xunit;
 
 namespace Tests.Server
 {
-    [Collection("processes")]
+    [Collection("1 server")]
     public class ServerTests : IDisposable
     {
         readonly Process browser = ServerProcess.StartBrowser();
-        readonly Process server = ServerProcess.StartActivated();
+        readonly Process server;
+
+        public ServerTests()
+        {
+            try { server = ServerProcess.StartActivated(); }
+            catch { ServerProcess.Stop(browser); throw; }
+        }
 
         public void Dispose()
         {

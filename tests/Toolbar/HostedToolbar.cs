@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using BandObjectLib;
+using Tests.Server;
+
+namespace Tests.Toolbar
+{
+    /// <summary>
+    /// The toolbar sited in a browser window as the example host does it, on its own interface
+    /// thread; a process named iexplore keeps the server it starts alive.
+    /// </summary>
+    public sealed class HostedToolbar : IDisposable
+    {
+        static readonly Process browser = ServerProcess.StartBrowser();
+        static readonly NavigationWriter output = new NavigationWriter();
+
+        public Form window;
+        public WeldeTor.Toolbar toolbar;
+        readonly Thread ui;
+
+        static HostedToolbar()
+        {
+            Console.SetOut(output);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => ServerProcess.Stop(browser);
+        }
+
+        public HostedToolbar(int width = 1100)
+        {
+            ManualResetEvent shown = new ManualResetEvent(false);
+            ui = new Thread(() =>
+            {
+                window = new Form();
+                window.ClientSize = new System.Drawing.Size(width, 60);
+                toolbar = new WeldeTor.Toolbar();
+                toolbar.Dock = DockStyle.Top;
+                window.Controls.Add(toolbar);
+                Explorer explorer = new Explorer();
+                explorer.HWND = window.Handle;
+                toolbar.SetSite(explorer);
+                toolbar.ShowDW(true);
+                window.Shown += (s, e) => shown.Set();
+                Application.Run(window);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            shown.WaitOne(20000);
+            WaitFor(() => toolbar.isClientAttached, 20000);
+        }
+
+        public T Ui<T>(Func<T> f) { return (T)window.Invoke(f); }
+        public void Ui(Action a) { window.Invoke(a); }
+
+        /// <summary>Navigations printed by the browser window since the call of <paramref name="act"/>.</summary>
+        public static List<string> Navigations(Action act)
+        {
+            int before = output.Lines.Count;
+            act();
+            Thread.Sleep(300);
+            lock (output.Lines) return output.Lines.Skip(before).ToList();
+        }
+
+        public static void WaitFor(Func<bool> condition, int ms = 5000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < ms) Thread.Sleep(50);
+        }
+
+        public void Dispose()
+        {
+            try { Ui(() => window.Close()); } catch (InvalidOperationException) { }
+            ui.Join(5000);
+        }
+
+        class NavigationWriter : TextWriter
+        {
+            public readonly List<string> Lines = new List<string>();
+            public override Encoding Encoding { get { return Encoding.UTF8; } }
+            public override void WriteLine(string value)
+            {
+                if (value != null && value.StartsWith("NAVIGATE")) lock (Lines) Lines.Add(value);
+            }
+        }
+    }
+}

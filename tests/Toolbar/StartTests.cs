@@ -1,0 +1,28 @@
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Tests.Toolbar
+{
+    [Collection("2 toolbar")]
+    public class StartTests
+    {
+        [Fact]
+        public void T1_the_panels_hold_the_widgets_of_the_description()
+        {
+            using (HostedToolbar host = new HostedToolbar())
+            {
+                WeldeTor.Toolbar tb = host.toolbar;
+                Assert.Same(tb, Controls.Browser.GetInstance().getToolbar(tb.viewID));
+                string[] services = host.Ui(() => new[] { "mail", "news", "weather", "account", "sport", "shop" }
+                    .Select(id => tb.widgetFactory.getWidgetById(id)).Select(w => w.Context + " " + w.getGraphicalWidget().Text).ToArray());
+                Assert.Equal(new[] { "services Mail", "services Actualités", "services ", "services ", "services Sport", "services Boutique" }, services);
+                Assert.Equal(1, host.Ui(() => tb.orangeFlowLayoutPanelSearch.Controls.Count));
+                Assert.Equal(8, host.Ui(() => tb.orangeFlowLayoutPanelSettings.Controls.Count));
+                Infragistics.Win.Misc.UltraButton about = (Infragistics.Win.Misc.UltraButton)tb.widgetFactory.getWidgetById("about").getGraphicalWidget();
+                Assert.Equal("ButtonIcon", host.Ui(() => about.StyleSetName));
+                Assert.NotNull(host.Ui(() => about.Image));
+            }
+        }
+    }
+}
