@@ -31,12 +31,16 @@ namespace BandObjectLib
 
         protected virtual void OnExplorerAttached(EventArgs ea) { }
         public virtual void ShowDW(bool fShow) { Visible = fShow; }
+        // IE shows the band at the scale it was designed for: no font scaling of it or its children.
+        protected override bool ScaleChildren { get { return false; } }
+        protected override void ScaleControl(SizeF factor, BoundsSpecified specified) { }
         public virtual void Explorer_BeforeNavigate(string URL, int Flags, string TargetFrameName, ref object PostData, string Headers, ref bool Cancel) { }
         public virtual void Explorer_NavigateError(object pDisp, ref object URL, ref object Frame, ref object StatusCode, ref bool Cancel) { }
         public virtual void Explorer_NavigateComplete(string url) { }
     }
 
-    // The browser window: keeps the current URL, prints each navigation on stdout and fires the band's events.
+    // The browser window: keeps the current URL, prints each navigation on stdout and fires the band's events
+    // for the navigations that stay in it.
     public class Explorer
     {
         internal BandObject band;
@@ -54,6 +58,8 @@ namespace BandObjectLib
             if (band == null) return;
             int f = 0;
             try { f = flags == null || flags is string ? 0 : Convert.ToInt32(flags); } catch (Exception) { }
+            // A new window or tab has its own band: this window's sink hears nothing of it.
+            if ((f & 0x0801) != 0 || targetFrame as string == "_blank") return;
             bool cancel = false;
             try { band.Explorer_BeforeNavigate(url, f, targetFrame as string, ref postData, headers as string, ref cancel); } catch (Exception) { }
             try { band.Explorer_NavigateComplete(url); } catch (Exception) { }

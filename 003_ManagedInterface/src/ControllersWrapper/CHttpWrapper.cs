@@ -28,7 +28,9 @@ namespace ControllersWrapper
 		public unsafe void onDone(string status, byte* data, int length)
 		{
 			byte[] copy = new byte[length];
-			System.Runtime.InteropServices.Marshal.Copy((System.IntPtr)data, copy, 0, length);
+			// An empty body comes as a null pointer, which Marshal.Copy refuses.
+			for (int i = 0; i < length; i++)
+				copy[i] = data[i];
 			iCHttp->onDone(status, copy);
 		}
 	}

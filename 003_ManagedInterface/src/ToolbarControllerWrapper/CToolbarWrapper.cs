@@ -32,6 +32,10 @@ namespace ToolbarControllerWrapper
 		/// Searches of the process, oldest first; seeded from history.hst.
 		/// </summary>
 		private List<string> history = new List<string>();
+		/// <summary>
+		/// The edit boxes of every view: the history of the process is each one's.
+		/// </summary>
+		private List<CSharpIEditBox> editBoxes = new List<CSharpIEditBox>();
 
 		public static CToolbarWrapper instance()
 		{
@@ -116,6 +120,17 @@ namespace ToolbarControllerWrapper
 		}
 
 		/// <summary>
+		/// Hands the history with the search added to every view's edit box.
+		/// </summary>
+		internal void shareHistory(string text)
+		{
+			string h = addHistory(text);
+			lock (editBoxes)
+				foreach (CSharpIEditBox box in editBoxes)
+					box.addToHistory(h);
+		}
+
+		/// <summary>
 		/// Adds a search (unless null) and returns the history as EditBox.addToHistory takes it:
 		/// oldest first, each entry ended by \x0001.
 		/// </summary>
@@ -181,6 +196,8 @@ namespace ToolbarControllerWrapper
 					// Its engines are its menu items, each with a radio mark, one checked.
 					CSharpIEditBox editBox = factory.createEditBox(new CEditBoxWrapper(handle<CEditBox>(n)), context, typeOf, id);
 					n.widget = editBox;
+					lock (editBoxes)
+						editBoxes.Add(editBox);
 					apply(editBox, typeof(CSharpIEditBox), e);
 					foreach (XmlElement engine in children(e, "engine"))
 						menuItem(n, editBox, engine).setRadioMark(true);
@@ -332,7 +349,7 @@ namespace ToolbarControllerWrapper
 				return;
 			CToolbarWrapper controller = CToolbarWrapper.instance();
 			controller.browser.navigate(engine.element.GetAttribute("url") + Uri.EscapeDataString(text), engine.element.GetAttribute("target"));
-			editBox.addToHistory(controller.addHistory(text));
+			controller.shareHistory(text);
 		}
 
 		/// <summary>

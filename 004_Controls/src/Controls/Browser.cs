@@ -23,7 +23,10 @@ namespace Controls
         private const string MAIN_KEY = @"HKEY_CURRENT_USER\Software\Microsoft\Internet Explorer\Main";
         private const string START_PAGE = "Start Page";
         private const string NEW_REPOSITORY = "toolbar.xml.new";
-        private const string PREFERENCES_URL = "http://id.portail.example/preferences";
+        /// <summary>
+        /// The preferences page is the one the description's showPreferences action names.
+        /// </summary>
+        private const string PREFERENCES_URL = "//*[@action='showPreferences']/@url";
 
         public string SEARCH_STRING = "";
         public bool isLocked = false;
@@ -188,7 +191,7 @@ namespace Controls
                 return;
             }
             // showPreferences opens resources/serviceIE.htm with the page as its url parameter.
-            toolbar.widgetFactory.getWebPopup().showPreferences(PREFERENCES_URL, "", true, currentViewID);
+            toolbar.widgetFactory.getWebPopup().showPreferences(new System.Xml.XPath.XPathDocument(getRepositoryPath() + "toolbar.xml").CreateNavigator().SelectSingleNode(PREFERENCES_URL).Value, "", true, currentViewID);
         }
 
         public void httpRequest(string url, CHttpWrapper http, bool isPost, string @params)

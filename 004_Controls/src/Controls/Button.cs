@@ -39,6 +39,10 @@ namespace Controls
     protected Infragistics.Win.ToolTip _toolTip;
     protected Bitmap _buttonImage;
     protected Bitmap _buttonRolloverImage;
+    /// <summary>
+    /// The appearance a flash swapped for the hot-track one, put back when the flash turns off.
+    /// </summary>
+    private AppearanceBase _restingAppearance;
     public string caption = "";
     protected bool ignoreCaption = false;
 
@@ -183,6 +187,7 @@ namespace Controls
 
       if (active)
       {
+        _restingAppearance = buttonAppearance;
         if (_buttonRolloverImage != null)
         {
           button.Appearance.Image = _buttonRolloverImage;
@@ -194,6 +199,7 @@ namespace Controls
       }
       else
       {
+        button.Appearance = buttonAppearance = _restingAppearance ?? buttonAppearance;
         if (_buttonImage != null)
         {
           button.Appearance.Image = _buttonImage;

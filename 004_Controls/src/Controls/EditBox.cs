@@ -613,6 +613,13 @@ namespace Controls
          *************/
         public void addToHistory(string historyItemText)
         {
+            // Another window's search reaches this box from that window's thread.
+            if (toolbar.needInvoke())
+            {
+                if (!toolbar.IsDisposed)
+                    toolbar.BeginInvoke(new Action<string>(this.addToHistory), new object[] { historyItemText });
+                return;
+            }
             if (historyItemText != this.historyString)
             {
                 Log.logMessage("INOUT", "EditBox::addToHistory : " + historyItemText);

@@ -15,7 +15,8 @@ namespace Controls
   */
   public class MenuItem : CSharpIMenuItem
   {
-    public int index;
+    // The engine's place among the edit box's engines; -1: no engine.
+    public int index = -1;
     private Toolbar toolbar;
     private CMenuItemWrapper menuItemController;
     private UltraButton item;
@@ -60,6 +61,21 @@ namespace Controls
         dropDown.Hide();
       if (menuItemController != null)
         menuItemController.onClick();
+      if (index < 0)
+        return;
+      // The engine choice reaches the other windows: those of other processes through the
+      // server, those of this process, which the server leaves out, from here.
+      try
+      {
+        toolbar.remoteServer.synchronizeSearchItem(toolbar.viewID, toolbar.client.getProcessId(), index);
+      }
+      catch (Exception ex)
+      {
+        Log.logException("MenuItem::click", ex);
+      }
+      foreach (Toolbar other in Browser.GetInstance().toolbarsDictionary.Values)
+        if (other != toolbar && !other.IsDisposed)
+          other.client.updateEditBoxSelectedItem(index);
     }
 
     // The mark before the caption: a radio mark, filled when checked, or a check.

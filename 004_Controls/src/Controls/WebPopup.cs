@@ -339,6 +339,8 @@ namespace Controls
                 // left on the form. Example: toolbar left 100, width 800, _width 300 gives 600 -
                 // 20 = 580.
                 _popup.Left = placeRight() - 20;
+                // Under the toolbar, as managePlacement places the other popups.
+                _popup.Top = Browser.GetInstance().getSelectedToolbar().getBottom() - 1;
 
                 _popupBrowser.Width = _popup.Width;
                 _popupBrowser.Height = _popup.Height;
@@ -355,6 +357,7 @@ namespace Controls
                 }
                 string fichier = Browser.GetInstance().getResourcesPath() + "serviceIE.htm?url=" + url + "&" + postParams;
                 Uri Navigateuri = new Uri(@"file://" + fichier);
+                Log.logMessage("DBG", Navigateuri.OriginalString);
                 _popupBrowser.Navigate(Navigateuri.OriginalString);
                 show();
             }

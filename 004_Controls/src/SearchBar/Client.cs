@@ -94,6 +94,9 @@ namespace SearchBar
 
         public bool IsAlive()
         {
+            // A closed window's view is gone: the server's ping then drops it.
+            if (_toolbar.IsDisposed)
+                throw new ObjectDisposedException("Toolbar");
             return true;
         }
 

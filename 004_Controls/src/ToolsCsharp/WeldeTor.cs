@@ -175,7 +175,8 @@ namespace ToolsCsharp
 
  
             }            
-            catch(WebException e)
+            // The last attempt that got no answer falls to the catch below and is reported as 404.
+            catch(WebException e) when (e.Response != null || nbRetries < 4)
             {
                 HttpWebResponse webResponse = (HttpWebResponse)e.Response;
 
