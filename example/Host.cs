@@ -22,6 +22,8 @@ static class Host
         explorer.HWND = window.Handle;
         band.SetSite(explorer);
         band.ShowDW(true);
+        // The browser opens its first page once its window shows.
+        window.Shown += delegate { object none = null, empty = ""; explorer.Navigate("about:blank", ref empty, ref empty, ref none, ref none); };
         Application.Run(window);
         // The browser's process ends with its window, whatever threads the band left waiting.
         Console.Out.Flush();

@@ -199,20 +199,14 @@ namespace Tests.Toolbar
             }
         }
 
-        static string Dump(HostedToolbar host)
-        {
-            WeldeTor.Toolbar tb = host.toolbar;
-            return host.Ui(() => "tb=" + tb.Width + " search=" + tb.orangeSearchPanel.Width + "@" + tb.orangeSearchPanel.Left + " svc=" + tb.orangeServicesPanel.Width + "@" + tb.orangeServicesPanel.Left + " min=" + tb.orangeServicesPanel.MinimumSize.Width + " max=" + tb.orangeServicesPanel.MaximumSize.Width
-                + " center=" + tb.orangeServicesPanelCenter.Width + " settings=" + tb.orangeSettingPannel.Width + " setcenter=" + tb.orangeSettingCenterPanel.Width + " empty=" + tb.OrangeEmptySettingPanel.Width);
-        }
-
         static string[] Chevrons(HostedToolbar host)
         {
             WeldeTor.Toolbar tb = host.toolbar;
             return host.Ui(() => new[]
             {
                 string.Join(",", tb.serviceChevron.chevronFlowLayoutPanel.Controls.Cast<Control>().Select(c => tb.widgetFactory.getWidgetByControl(c).id)),
-                string.Join(",", tb.orangeFlowLayoutPanelSettings.Controls.Cast<Control>().Where(c => !c.Visible).Select(c => tb.widgetFactory.getWidgetByControl(c).id)),
+                string.Join(",", new[] { "preferences", "popup", "about", "home", "reload", "cookie", "flash", "uninstall" }
+                    .Where(id => !tb.orangeFlowLayoutPanelSettings.Controls.Contains(tb.widgetFactory.getWidgetById(id).getGraphicalWidget()))),
             });
         }
 
@@ -238,7 +232,6 @@ namespace Tests.Toolbar
                 string[] wide = Chevrons(host);
                 Resize(host, 420);
                 string[] narrow = Chevrons(host);
-                Console.Error.WriteLine("PROBE " + string.Join("/", wide) + " -> " + string.Join("/", narrow) + " " + Dump(host));
                 Assert.StartsWith("shop,sport", narrow[0]);
                 Assert.EndsWith("uninstall", narrow[1]);
                 Assert.True(host.Ui(() => host.toolbar.servicesChevronButton.Visible && host.toolbar.globalChevronButton.Visible));
@@ -256,8 +249,9 @@ namespace Tests.Toolbar
                 WeldeTor.Toolbar tb = host.toolbar;
                 Open(host);
                 int services = host.Ui(() => tb.orangeServicesPanel.Width);
-                Drag(host, tb.orangeSplitterServices, -60);
-                Assert.Equal(services - 60, host.Ui(() => tb.orangeServicesPanel.Width));
+                int by = (services - host.Ui(() => tb.orangeServicesPanel.MinimumSize.Width)) / 2;
+                Drag(host, tb.orangeSplitterServices, -by);
+                Assert.Equal(services - by, host.Ui(() => tb.orangeServicesPanel.Width));
                 // Not below the first three services and the chevron's side (first commit's rule).
                 Drag(host, tb.orangeSplitterServices, -1000);
                 Assert.Equal(host.Ui(() => tb.orangeServicesPanel.MinimumSize.Width), host.Ui(() => tb.orangeServicesPanel.Width));

@@ -44,7 +44,8 @@ namespace Tests.Toolbar
                 explorer.HWND = window.Handle;
                 toolbar.SetSite(explorer);
                 toolbar.ShowDW(true);
-                window.Shown += (s, e) => shown.Set();
+                // The browser opens its first page once its window shows, as the example host does.
+                window.Shown += delegate { object none = null, empty = ""; explorer.Navigate("about:blank", ref empty, ref empty, ref none, ref none); shown.Set(); };
                 Application.Run(window);
             });
             ui.SetApartmentState(ApartmentState.STA);
@@ -76,6 +77,8 @@ namespace Tests.Toolbar
         {
             try { Ui(() => window.Close()); } catch (InvalidOperationException) { }
             ui.Join(5000);
+            // The server forgets the closed window, so the next one starts with its own widths.
+            try { toolbar.remoteServer.pingClients(); } catch (Exception) { }
         }
 
         class NavigationWriter : TextWriter

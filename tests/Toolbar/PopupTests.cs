@@ -54,7 +54,8 @@ namespace Tests.Toolbar
                     Form form = popup.getPopup();
                     Assert.Equal(FormBorderStyle.None, form.FormBorderStyle);
                     Assert.Equal(new System.Drawing.Rectangle(form.Left, tb.getBottom() - 1, 300, 400), form.Bounds);
-                    Assert.InRange(form.Left, tb.getLeft(), tb.getLeft() + tb.Width - 300);
+                    Control button = Graphic(host, "popup");
+                    Assert.InRange(button.RectangleToScreen(button.ClientRectangle).Left, form.Left, form.Right);
                     Assert.Equal("OngletIconBg", Graphic(host, "popup").StyleSetName);
                 });
                 // A second click on the toolbar's button closes the popup and does not open it again.

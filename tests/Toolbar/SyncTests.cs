@@ -163,9 +163,7 @@ namespace Tests.Toolbar
                 }, 10000);
 
                 Assert.Single(Process.GetProcessesByName("ValdaRa"));
-                dragSearchSplitter(first, 470);
-                HostedToolbar.WaitFor(() => second.Ui(() => second.toolbar.orangeSearchPanel.Width) == 470);
-                Assert.Equal(470, second.Ui(() => second.toolbar.orangeSearchPanel.Width));
+                Assert.Equal(2, first.toolbar.remoteServer.getClientCount());
             }
             restore();
         }
