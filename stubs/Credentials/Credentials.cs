@@ -82,6 +82,10 @@ public class CredentialsDialog
         Name = name ?? ""; Password = password ?? ""; SaveChecked = saveChecked;
         // Without AlwaysDisplay, a complete stored login is accepted without prompting.
         if (!AlwaysDisplay && Name != "" && Password != "") return DialogResult.OK;
+        // The system prompt leaves the caller's synchronization context alone; a form installs its own, which
+        // nothing pumps once the form is closed, so the caller's is put back afterwards.
+        var context = System.Threading.SynchronizationContext.Current;
+        DialogResult r;
         using (var form = new Form { Text = caption, Name = "CredentialsDialog", FormBorderStyle = FormBorderStyle.FixedDialog, ClientSize = new Size(300, 150), StartPosition = FormStartPosition.CenterScreen, MinimizeBox = false, MaximizeBox = false })
         {
             var nameBox = new TextBox { Name = "name", Text = Name, Bounds = new Rectangle(90, 35, 200, 20) };
@@ -95,10 +99,11 @@ public class CredentialsDialog
                 new Label { Text = "Password", Bounds = new Rectangle(10, 63, 75, 20) },
                 nameBox, pwBox, save, ok, cancel });
             form.AcceptButton = ok; form.CancelButton = cancel;
-            DialogResult r = form.ShowDialog();
+            r = form.ShowDialog();
             if (r == DialogResult.OK) { Name = nameBox.Text; Password = pwBox.Text; SaveChecked = save.Checked; }
-            return r;
         }
+        System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+        return r;
     }
 
     // Stores the login shown last when the caller confirms it works and saving was chosen.

@@ -92,6 +92,45 @@ namespace Tests.Toolbar
         }
 
         [Fact]
+        public void A_proxy_asking_for_credentials_brings_the_prompt_and_the_request_goes_through()
+        {
+            string store = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".credentials-store");
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            using (new HostedToolbar())
+            using (Portal portal = new Portal())
+            {
+                if (Environment.GetEnvironmentVariable("UserProfile") == null)
+                    Environment.SetEnvironmentVariable("UserProfile", Environment.GetEnvironmentVariable("HOME"));
+                if (File.Exists(store)) File.Move(store, store + ".test");
+                try
+                {
+                    // Not a loopback name, so it goes through the proxy, which answers it itself.
+                    WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", portal.Port);
+                    Controls.Browser.GetInstance().@lock();
+                    Controls.Browser.GetInstance().httpRequest("http://portal.test:" + portal.Port + "/same.xml", ControllerHttp(), false, "");
+                    Form prompt = null;
+                    HostedToolbar.WaitFor(() => (prompt = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "CredentialsDialog")) != null, 20000);
+                    Assert.NotNull(prompt);
+                    prompt.Invoke((Action)(() =>
+                    {
+                        prompt.Controls["name"].Text = "user";
+                        prompt.Controls["password"].Text = "password";
+                        ((CheckBox)prompt.Controls["save"]).Checked = false;
+                        ((Button)prompt.Controls["ok"]).PerformClick();
+                    }));
+                    HostedToolbar.WaitFor(() => portal.Lines.Contains("GET http://portal.test:" + portal.Port + "/same.xml 200"), 20000);
+                    Assert.Equal("GET http://portal.test:" + portal.Port + "/same.xml 407", portal.Lines.First());
+                    Assert.Contains("GET http://portal.test:" + portal.Port + "/same.xml 200", portal.Lines);
+                }
+                finally
+                {
+                    WebRequest.DefaultWebProxy = proxy;
+                    if (File.Exists(store + ".test")) File.Move(store + ".test", store);
+                }
+            }
+        }
+
+        [Fact]
         public void A_cookie_from_one_answer_is_sent_with_the_next_request()
         {
             using (new HostedToolbar())
