@@ -57,6 +57,9 @@ namespace Infragistics.Win.Misc
 
     internal virtual bool Hot { get { return false; } }
 
+    /// <summary>No space around the button: the toolbar counts a panel's buttons by their widths alone.</summary>
+    protected override System.Windows.Forms.Padding DefaultMargin { get { return System.Windows.Forms.Padding.Empty; } }
+
     public event UIElementEventHandler MouseEnterElement;
 
     protected override bool ShowFocusCues { get { return ShowFocusRect && base.ShowFocusCues; } }
@@ -191,6 +194,25 @@ namespace Infragistics.Win.Misc
     }
 
     void Repaint(object sender, EventArgs e) { appearance.ApplyBackground(this); }
+
+    static readonly System.Reflection.MethodInfo setWindowPos = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI")
+      ?.GetMethod("SetWindowPos", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+    int resizing;
+    bool resizedAgain;
+
+    /// <summary>The toolbar sizes its panels again from their own SizeChanged and Layout handlers. Windows
+    /// keeps the last size; Mono's X11 driver gives the window the outer size once the inner call returns,
+    /// and reads it back at the next window message, so the window is given the last size again.</summary>
+    protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+    {
+      if (resizing > 0) resizedAgain = true;
+      resizing++;
+      try { base.SetBoundsCore(x, y, width, height, specified); }
+      finally { resizing--; }
+      if (resizing > 0 || !resizedAgain) return;
+      resizedAgain = false;
+      if (setWindowPos != null && IsHandleCreated) setWindowPos.Invoke(null, new object[] { Handle, Left, Top, Width, Height });
+    }
   }
 
   /// <summary>A splitter (docked left by default) that resizes the control docked before it when

@@ -129,12 +129,14 @@ namespace Infragistics.Win
   /// <summary>The borderless window a drop-down part shows its control in, under its owner.</summary>
   internal sealed class DropDownForm : Form
   {
-    static DropDownForm open;
+    // Each interface thread (a browser window) has its own drop-downs.
+    [ThreadStatic] static DropDownForm open;
     static Control closedOwner;
     static int closedAt;
     readonly Control owner, content;
     readonly bool activate;
     readonly List<Control> hooked = new List<Control>();
+    DropDownForm parent;
     bool dropped;
 
     DropDownForm(Control owner, Control content, bool activate)
@@ -166,8 +168,10 @@ namespace Infragistics.Win
     internal static void Open(Control owner, Control content, bool activate, bool closeOnClick)
     {
       if (IsOpen(content)) return;
-      Close(null);
+      // A drop-down opened from inside an open one stays above it; any other closes them all.
+      while (open != null && !open.Contains(owner)) open.Drop();
       DropDownForm f = new DropDownForm(owner, content, activate);
+      f.parent = open;
       if (closeOnClick) f.Hook(content);
       f.Location = owner.PointToScreen(new Point(0, owner.Height));
       open = f;
@@ -184,7 +188,7 @@ namespace Infragistics.Win
         if (open == null || (m.Msg != 0x201 && m.Msg != 0x204 && m.Msg != 0x207 && m.Msg != 0xA1 && m.Msg != 0xA4)) return false;
         Control c = Control.FromHandle(m.HWnd);
         while (c != null && c.Parent != null) c = c.Parent;
-        if (c != open) open.Drop();
+        while (open != null && c != open && !open.Below(c)) open.Drop();
         return false;
       }
     }
@@ -193,7 +197,15 @@ namespace Infragistics.Win
 
     internal static void Close(Control content)
     {
-      if (open != null && (content == null || open.content == content)) open.Drop();
+      if (content == null) while (open != null) open.Drop();
+      else if (open != null && open.content == content) open.Drop();
+    }
+
+    /// <summary>True when f is one of the drop-downs this one was opened from.</summary>
+    bool Below(Control f)
+    {
+      for (DropDownForm p = parent; p != null; p = p.parent) if (p == f) return true;
+      return false;
     }
 
     void Fit(object sender, EventArgs e)
@@ -208,19 +220,24 @@ namespace Infragistics.Win
       foreach (Control child in c.Controls) Hook(child);
     }
 
-    void Clicked(object sender, EventArgs e) { BeginInvoke((MethodInvoker)Drop); }
+    /// <summary>A click in the drop-down (or in one opened from it) closes it and those it was opened from.</summary>
+    void Clicked(object sender, EventArgs e)
+    {
+      if (!dropped) BeginInvoke((MethodInvoker)delegate { for (DropDownForm f = this; f != null; f = f.parent) f.Drop(); });
+    }
 
     protected override void OnDeactivate(EventArgs e)
     {
       base.OnDeactivate(e);
-      if (activate) Drop();
+      if (activate && (open == null || !open.Below(this))) Drop();
     }
 
     void Drop()
     {
+      while (open != null && open.Below(this)) open.Drop();
+      if (open == this) open = parent;
       if (dropped) return;
       dropped = true;
-      if (open == this) open = null;
       if (activate) { closedOwner = owner; closedAt = Environment.TickCount; }
       foreach (Control c in hooked) c.Click -= Clicked;
       content.SizeChanged -= Fit;

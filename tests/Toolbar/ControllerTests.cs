@@ -105,7 +105,10 @@ namespace Tests.Toolbar
                     // The mouse over the window makes it the current view.
                     host.toolbar.getFocus();
                     Assert.Equal(new[] { "NAVIGATE url=" + Site + "search?q=" + Uri.EscapeDataString(text) + " target= flags= postData=" }, Search(host, text));
-                    Assert.Contains(text, File.ReadAllLines(file));
+                    // Searched again, it stays once in the file, whose lines end as its reader splits them.
+                    Search(host, text);
+                    Assert.Single(File.ReadAllLines(file), text);
+                    Assert.Contains(text + "\r\n", File.ReadAllText(file));
                     EditBox box = host.toolbar.editBox;
                     Assert.Contains(text, host.Ui(() => box.editBox.Items.Cast<object>().Select(Convert.ToString).ToArray()));
 
@@ -114,7 +117,14 @@ namespace Tests.Toolbar
                     host.Ui(() => Protected(left, "OnClick", EventArgs.Empty));
                     Control menu = ((Controls.Menu)typeof(EditBox).GetField("menu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box)).getMenuListView();
                     Assert.True(host.Ui(() => menu.Visible && menu.Parent is Form));
-                    Assert.Contains(text, host.Ui(() => Descendants(menu).OfType<UltraButton>().Where(b => b.Visible).Select(b => b.Text).ToArray()));
+                    string[] entries = host.Ui(() => Descendants(menu).OfType<UltraButton>().Where(b => b.Visible).Select(b => b.Text).ToArray());
+                    Assert.Single(entries, text);
+                    Assert.Contains(entries, e => e.EndsWith("Portail"));
+                    // A history entry puts its text in the box; the drop-down closes without fault.
+                    host.Ui(() => Descendants(menu).OfType<UltraButton>().First(b => b.Text == text).PerformClick());
+                    Thread.Sleep(300);
+                    Assert.Equal(text, host.Ui(() => box.editBox.Text));
+                    host.Ui(() => Protected(left, "OnClick", EventArgs.Empty));
                     UltraButton images = host.Ui(() => Descendants(menu).OfType<UltraButton>().First(b => b.Text.EndsWith("Images")));
                     host.Ui(() => images.PerformClick());
                     Assert.Equal(new[] { "NAVIGATE url=" + Site + "search2?q=chien target= flags= postData=" }, Search(host, "chien"));
@@ -235,9 +245,16 @@ namespace Tests.Toolbar
                 Assert.StartsWith("shop,sport", narrow[0]);
                 Assert.EndsWith("uninstall", narrow[1]);
                 Assert.True(host.Ui(() => host.toolbar.servicesChevronButton.Visible && host.toolbar.globalChevronButton.Visible));
+                // Too narrow for the search box: the first commit takes its room first.
+                StartTests.AllShown(host, false);
+                // The chevron's menu shows each entry as wide as its caption needs.
+                PressArrow(host, host.toolbar.servicesChevronButton);
+                Assert.All(host.Ui(() => host.toolbar.serviceChevron.chevronFlowLayoutPanel.Controls.Cast<Control>().ToArray()),
+                    c => Assert.True(host.Ui(() => c.Width >= TextRenderer.MeasureText(c.Text, c.Font).Width), c.Text + " " + c.Width));
                 Resize(host, 1100);
                 Assert.Equal(wide, Chevrons(host));
                 Assert.Equal("", wide[1]);
+                StartTests.AllShown(host, false);
             }
         }
 

@@ -67,6 +67,27 @@ namespace Tests.Toolbar
             lock (output.Lines) return output.Lines.Skip(before).ToList();
         }
 
+        /// <summary>The widgets of the shipped description, search, services then settings.</summary>
+        public static readonly string[] Widgets = { "search", "mail", "news", "weather", "account", "sport", "shop",
+            "preferences", "popup", "about", "home", "reload", "cookie", "flash", "uninstall" };
+
+        /// <summary>Each widget as the window shows it: "id" when it lies wholly inside the window through its
+        /// panels, "id chevron" when a chevron holds it and the chevron's button shows so, else "id shown/width".</summary>
+        public string[] Shown()
+        {
+            return Ui(() => Widgets.Select(id =>
+            {
+                Control c = toolbar.widgetFactory.getWidgetById(id).getGraphicalWidget(), shown = c;
+                string where = "";
+                if (toolbar.serviceChevron.chevronFlowLayoutPanel.Contains(c)) { shown = toolbar.servicesChevronButton; where = " chevron"; }
+                if (toolbar.globalChevron.chevronFlowLayoutPanel.Contains(c)) { shown = toolbar.globalChevronButton; where = " chevron"; }
+                System.Drawing.Rectangle r = shown.RectangleToScreen(shown.ClientRectangle);
+                for (Control a = shown; a != null; a = a.Parent)
+                    r.Intersect(a.Visible ? a.RectangleToScreen(a.ClientRectangle) : System.Drawing.Rectangle.Empty);
+                return id + where + (r.Width == shown.Width && r.Width > 0 ? "" : " " + r.Width + "/" + shown.Width);
+            }).ToArray());
+        }
+
         public static void WaitFor(Func<bool> condition, int ms = 5000)
         {
             Stopwatch watch = Stopwatch.StartNew();

@@ -96,6 +96,7 @@ namespace Tests.Toolbar
         {
             string store = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".credentials-store");
             IWebProxy proxy = WebRequest.DefaultWebProxy;
+            string httpProxy = Environment.GetEnvironmentVariable("http_proxy");
             using (new HostedToolbar())
             using (Portal portal = new Portal())
             {
@@ -104,10 +105,13 @@ namespace Tests.Toolbar
                 if (File.Exists(store)) File.Move(store, store + ".test");
                 try
                 {
-                    // Not a loopback name, so it goes through the proxy, which answers it itself.
-                    WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", portal.Port);
+                    // As the README's run: the default proxy from http_proxy, which leaves out loopback names, and
+                    // this machine's name, which it doesn't, so the request goes through the proxy, which answers it itself.
+                    Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + portal.Port + "/");
+                    WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
+                    string url = new Uri("http://" + Dns.GetHostName() + ":" + portal.Port + "/same.xml").AbsoluteUri;
                     Controls.Browser.GetInstance().@lock();
-                    Controls.Browser.GetInstance().httpRequest("http://portal.test:" + portal.Port + "/same.xml", ControllerHttp(), false, "");
+                    Controls.Browser.GetInstance().httpRequest(url, ControllerHttp(), false, "");
                     Form prompt = null;
                     HostedToolbar.WaitFor(() => (prompt = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "CredentialsDialog")) != null, 20000);
                     Assert.NotNull(prompt);
@@ -118,13 +122,14 @@ namespace Tests.Toolbar
                         ((CheckBox)prompt.Controls["save"]).Checked = false;
                         ((Button)prompt.Controls["ok"]).PerformClick();
                     }));
-                    HostedToolbar.WaitFor(() => portal.Lines.Contains("GET http://portal.test:" + portal.Port + "/same.xml 200"), 20000);
-                    Assert.Equal("GET http://portal.test:" + portal.Port + "/same.xml 407", portal.Lines.First());
-                    Assert.Contains("GET http://portal.test:" + portal.Port + "/same.xml 200", portal.Lines);
+                    HostedToolbar.WaitFor(() => portal.Lines.Contains("GET " + url + " 200"), 20000);
+                    Assert.Equal("GET " + url + " 407", portal.Lines.First());
+                    Assert.Contains("GET " + url + " 200", portal.Lines);
                 }
                 finally
                 {
                     WebRequest.DefaultWebProxy = proxy;
+                    Environment.SetEnvironmentVariable("http_proxy", httpProxy);
                     if (File.Exists(store + ".test")) File.Move(store + ".test", store);
                 }
             }

@@ -22,7 +22,21 @@ namespace Tests.Toolbar
                 Infragistics.Win.Misc.UltraButton about = (Infragistics.Win.Misc.UltraButton)tb.widgetFactory.getWidgetById("about").getGraphicalWidget();
                 Assert.Equal("ButtonIcon", host.Ui(() => about.StyleSetName));
                 Assert.NotNull(host.Ui(() => about.Image));
+                AllShown(host);
+                host.Ui(() => ((IButtonControl)tb.widgetFactory.getWidgetById("news").getGraphicalWidget()).PerformClick());
+                System.Threading.Thread.Sleep(500);
+                AllShown(host);
             }
+        }
+
+        /// <summary>Every button wholly inside the window or in a chevron whose button is, and the search box
+        /// with a width (its right button may lie past its panel: the first commit sizes the panel to the box's
+        /// first width, before the box adds its buttons to its minimum).</summary>
+        internal static void AllShown(HostedToolbar host, bool search = true)
+        {
+            string[] shown = host.Shown();
+            if (search) Assert.Matches(@"^search( [1-9]\d*/\d+)?$", shown[0]);
+            Assert.Equal(HostedToolbar.Widgets.Skip(1), shown.Skip(1).Select(s => s.Replace(" chevron", "")));
         }
     }
 }

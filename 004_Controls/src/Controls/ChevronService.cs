@@ -254,7 +254,7 @@ namespace Controls
         {
             Int32 wMax = 0;
             Int32 hMax = 0;
-            Boolean hasOnlyImageButtons = false;
+            Boolean hasOnlyImageButtons = true;
 
             foreach (Control c in chevronFlowLayoutPanel.Controls)
             {
@@ -280,16 +280,12 @@ namespace Controls
                 {
                     wMax = item.Width;
                 }
-                // Only the last entry in the loop decides this flag. When that entry has no
-                // caption, the menu width follows the chevron button instead.
-                if (item.Text == "")
-                {
-                    hasOnlyImageButtons = true;
-                }
-                else
+                // Any entry with a caption clears this flag. When no entry has a caption, the
+                // menu width follows the chevron button instead.
+                if (item.Text != "")
                 {
                     hasOnlyImageButtons = false;
-                }                
+                }
             }
 
             // The chevronWidth set here is not read again in this method.

@@ -418,6 +418,7 @@ namespace Controls
                     if (items.IndexOf(historyItem) < 0)
                     {
                         StreamWriter sw = new StreamWriter(Browser.GetInstance().getRepositoryPath() + HISTORY_FILENAME, true);
+                        sw.NewLine = "\r\n";
                         sw.WriteLine(historyItem);
                         sw.Close();
                     }
