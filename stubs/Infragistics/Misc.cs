@@ -207,11 +207,16 @@ namespace Infragistics.Win.Misc
     {
       if (resizing > 0) resizedAgain = true;
       resizing++;
-      try { base.SetBoundsCore(x, y, width, height, specified); }
+      try
+      {
+        base.SetBoundsCore(x, y, width, height, specified);
+        while (resizing == 1 && resizedAgain && setWindowPos != null && IsHandleCreated)
+        {
+          resizedAgain = false;
+          setWindowPos.Invoke(null, new object[] { Handle, Left, Top, Width, Height });
+        }
+      }
       finally { resizing--; }
-      if (resizing > 0 || !resizedAgain) return;
-      resizedAgain = false;
-      if (setWindowPos != null && IsHandleCreated) setWindowPos.Invoke(null, new object[] { Handle, Left, Top, Width, Height });
     }
   }
 

@@ -240,13 +240,12 @@ namespace Tests.Toolbar
             {
                 Open(host);
                 string[] wide = Chevrons(host);
-                Resize(host, 420);
+                Resize(host, 550);
                 string[] narrow = Chevrons(host);
                 Assert.StartsWith("shop,sport", narrow[0]);
                 Assert.EndsWith("uninstall", narrow[1]);
                 Assert.True(host.Ui(() => host.toolbar.servicesChevronButton.Visible && host.toolbar.globalChevronButton.Visible));
-                // Too narrow for the search box: the first commit takes its room first.
-                StartTests.AllShown(host, false);
+                StartTests.AllShown(host);
                 // The chevron's menu shows each entry as wide as its caption needs.
                 PressArrow(host, host.toolbar.servicesChevronButton);
                 Assert.All(host.Ui(() => host.toolbar.serviceChevron.chevronFlowLayoutPanel.Controls.Cast<Control>().ToArray()),
@@ -254,7 +253,7 @@ namespace Tests.Toolbar
                 Resize(host, 1100);
                 Assert.Equal(wide, Chevrons(host));
                 Assert.Equal("", wide[1]);
-                StartTests.AllShown(host, false);
+                StartTests.AllShown(host);
             }
         }
 

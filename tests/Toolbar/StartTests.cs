@@ -29,14 +29,10 @@ namespace Tests.Toolbar
             }
         }
 
-        /// <summary>Every button wholly inside the window or in a chevron whose button is, and the search box
-        /// with a width (its right button may lie past its panel: the first commit sizes the panel to the box's
-        /// first width, before the box adds its buttons to its minimum).</summary>
-        internal static void AllShown(HostedToolbar host, bool search = true)
+        /// <summary>Every widget wholly inside the window, or in a chevron whose button is.</summary>
+        internal static void AllShown(HostedToolbar host)
         {
-            string[] shown = host.Shown();
-            if (search) Assert.Matches(@"^search( [1-9]\d*/\d+)?$", shown[0]);
-            Assert.Equal(HostedToolbar.Widgets.Skip(1), shown.Skip(1).Select(s => s.Replace(" chevron", "")));
+            Assert.Equal(HostedToolbar.Widgets, host.Shown().Select(s => s.Replace(" chevron", "")));
         }
     }
 }

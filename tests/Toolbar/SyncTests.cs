@@ -81,15 +81,15 @@ namespace Tests.Toolbar
             {
                 restore = keepWidths(first);
                 Assert.Single(Process.GetProcessesByName("ValdaRa"));
-                dragSearchSplitter(first, 480);
+                dragSearchSplitter(first, 280);
                 using (HostedToolbar second = open())
                 {
-                    HostedToolbar.WaitFor(() => second.Ui(() => second.toolbar.orangeSearchPanel.Width) == 480);
-                    Assert.Equal(480, second.Ui(() => second.toolbar.orangeSearchPanel.Width));
+                    HostedToolbar.WaitFor(() => second.Ui(() => second.toolbar.orangeSearchPanel.Width) == 280);
+                    Assert.Equal(280, second.Ui(() => second.toolbar.orangeSearchPanel.Width));
 
-                    dragSearchSplitter(second, 440);
-                    HostedToolbar.WaitFor(() => first.Ui(() => first.toolbar.orangeSearchPanel.Width) == 440);
-                    Assert.Equal(440, first.Ui(() => first.toolbar.orangeSearchPanel.Width));
+                    dragSearchSplitter(second, 240);
+                    HostedToolbar.WaitFor(() => first.Ui(() => first.toolbar.orangeSearchPanel.Width) == 240);
+                    Assert.Equal(240, first.Ui(() => first.toolbar.orangeSearchPanel.Width));
 
                     clickEngine(first, 1);
                     HostedToolbar.WaitFor(() => engines(second)[1].StartsWith("\u25CF"));
@@ -135,14 +135,14 @@ namespace Tests.Toolbar
             {
                 restore = keepWidths(first);
                 FakeClient other = attachOther(first);
-                dragSearchSplitter(first, 450);
+                dragSearchSplitter(first, 260);
                 clickEngine(first, 1);
-                HostedToolbar.WaitFor(() => second.Ui(() => second.toolbar.orangeSearchPanel.Width) == 450 && engines(second)[1].StartsWith("\u25CF"));
+                HostedToolbar.WaitFor(() => second.Ui(() => second.toolbar.orangeSearchPanel.Width) == 260 && engines(second)[1].StartsWith("\u25CF"));
                 clickEngine(first, 0);
                 System.Threading.Thread.Sleep(500);
                 RemotingServices.Disconnect(other);
 
-                Assert.Equal(new[] { "search 450", "item 1", "item 0" }, other.calls.Where(c => c != "unlock"));
+                Assert.Equal(new[] { "search 260", "item 1", "item 0" }, other.calls.Where(c => c != "unlock"));
             }
             restore();
         }

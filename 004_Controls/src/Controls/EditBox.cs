@@ -110,10 +110,10 @@ namespace Controls
             editBox.DropDownButtonDisplayStyle = ButtonDisplayStyle.Always;
             editBox.AutoCompleteMode = AutoCompleteMode.Suggest;
             editBox.AutoSuggestFilterMode = AutoSuggestFilterMode.StartsWith;
-            // MaximumSize is narrower than MinimumSize here. setMinWidth and setMaxWidth reapply
-            // both values, with button widths added, on the first paint.
-            editBox.MaximumSize = new System.Drawing.Size(100, 0);
-            editBox.MinimumSize = new System.Drawing.Size(300, 0);
+            // setMinWidth and setMaxWidth reapply both values, with button widths added, on the
+            // first paint.
+            editBox.MaximumSize = new System.Drawing.Size(300, 0);
+            editBox.MinimumSize = new System.Drawing.Size(100, 0);
             editBox.ButtonsLeft.Add(buttonLeft);
             editBox.Name = "Editbox";
             buttonRight.Appearance.FontData.Bold = DefaultableBoolean.True;
