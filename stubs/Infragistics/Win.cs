@@ -220,7 +220,7 @@ namespace Infragistics.Win
       foreach (Control child in c.Controls) Hook(child);
     }
 
-    /// <summary>A click in the drop-down (or in one opened from it) closes it and those it was opened from.</summary>
+    /// <summary>A click in the drop-down closes it and those it was opened from, once the click has run.</summary>
     void Clicked(object sender, EventArgs e)
     {
       if (!dropped) BeginInvoke((MethodInvoker)delegate { for (DropDownForm f = this; f != null; f = f.parent) f.Drop(); });
