@@ -215,7 +215,7 @@ namespace Tests.Toolbar
             return host.Ui(() => new[]
             {
                 string.Join(",", tb.serviceChevron.chevronFlowLayoutPanel.Controls.Cast<Control>().Select(c => tb.widgetFactory.getWidgetByControl(c).id)),
-                string.Join(",", new[] { "preferences", "popup", "about", "home", "reload", "cookie", "flash", "uninstall" }
+                string.Join(",", HostedToolbar.Widgets.Skip(7)
                     .Where(id => !tb.orangeFlowLayoutPanelSettings.Controls.Contains(tb.widgetFactory.getWidgetById(id).getGraphicalWidget()))),
             });
         }

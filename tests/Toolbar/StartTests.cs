@@ -14,7 +14,7 @@ namespace Tests.Toolbar
             {
                 WeldeTor.Toolbar tb = host.toolbar;
                 Assert.Same(tb, Controls.Browser.GetInstance().getToolbar(tb.viewID));
-                string[] services = host.Ui(() => new[] { "mail", "news", "weather", "account", "sport", "shop" }
+                string[] services = host.Ui(() => HostedToolbar.Widgets.Skip(1).Take(6)
                     .Select(id => tb.widgetFactory.getWidgetById(id)).Select(w => w.Context + " " + w.getGraphicalWidget().Text).ToArray());
                 Assert.Equal(new[] { "services Mail", "services Actualités", "services ", "services ", "services Sport", "services Boutique" }, services);
                 Assert.Equal(1, host.Ui(() => tb.orangeFlowLayoutPanelSearch.Controls.Count));
