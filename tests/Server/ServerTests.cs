@@ -10,11 +10,14 @@ namespace Tests.Server
     [Collection("1 server")]
     public class ServerTests : IDisposable
     {
-        readonly Process browser = ServerProcess.StartBrowser();
+        readonly Process browser;
         readonly Process server;
 
         public ServerTests()
         {
+            // A server left by an earlier run ends by itself once no iexplore is left.
+            Toolbar.HostProcessTests.waitFor(() => Toolbar.HostProcessTests.servers().Length == 0, 10000);
+            browser = ServerProcess.StartBrowser();
             try { server = ServerProcess.StartActivated(); }
             catch { ServerProcess.Stop(browser); throw; }
         }

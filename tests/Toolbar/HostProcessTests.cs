@@ -18,7 +18,7 @@ namespace Tests.Toolbar
         static readonly string hostDir = Path.GetFullPath(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "example", "bin", "Debug", "net48"));
 
         /// <summary>Ids of the running processes named ValdaRa (a process that has ended is not).</summary>
-        static int[] servers()
+        internal static int[] servers()
         {
             return Process.GetProcessesByName("ValdaRa").Select(p => p.Id).Where(running).ToArray();
         }
@@ -30,7 +30,7 @@ namespace Tests.Toolbar
         }
 
         // Not HostedToolbar's: its browser process would keep the server alive.
-        static void waitFor(System.Func<bool> condition, int ms = 5000)
+        internal static void waitFor(System.Func<bool> condition, int ms = 5000)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!condition() && watch.ElapsedMilliseconds < ms) Thread.Sleep(50);
@@ -41,6 +41,7 @@ namespace Tests.Toolbar
         {
             waitFor(() => servers().Length == 0);
             Assert.Empty(servers());
+            XServer.Hold();
             ProcessStartInfo info = new ProcessStartInfo(Path.Combine(hostDir, "iexplore"), "iexplore.exe");
             info.WorkingDirectory = hostDir;
             info.UseShellExecute = false;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -12,17 +13,19 @@ using Tests.Server;
 namespace Tests.Toolbar
 {
     /// <summary>
-    /// The toolbar sited in a browser window as the example host does it, on its own interface
-    /// thread; a process named iexplore keeps the server it starts alive.
+    /// The toolbar sited in a browser window as the example host does it; a process named iexplore
+    /// keeps the server it starts alive. The windows share one interface thread: Mono's X11 driver
+    /// keeps one caret and one timer list for all the threads of a process, which several interface
+    /// threads corrupt.
     /// </summary>
     public sealed class HostedToolbar : IDisposable
     {
         static readonly Process browser = ServerProcess.StartBrowser();
         static readonly NavigationWriter output = new NavigationWriter();
+        static readonly Control ui = startInterfaceThread();
 
         public Form window;
         public WeldeTor.Toolbar toolbar;
-        readonly Thread ui;
 
         static HostedToolbar()
         {
@@ -30,10 +33,32 @@ namespace Tests.Toolbar
             AppDomain.CurrentDomain.ProcessExit += (s, e) => ServerProcess.Stop(browser);
         }
 
+        /// <summary>The interface thread's message loop, and a control that runs calls on it.</summary>
+        static Control startInterfaceThread()
+        {
+            XServer.Hold();
+            Control invoker = null;
+            Exception failed = null;
+            ManualResetEvent made = new ManualResetEvent(false);
+            Thread thread = new Thread(() =>
+            {
+                try { invoker = new Control(); invoker.CreateControl(); }
+                catch (Exception e) { failed = e; }
+                made.Set();
+                if (failed == null) Application.Run();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            made.WaitOne();
+            if (failed != null) throw failed;
+            return invoker;
+        }
+
         public HostedToolbar(int width = 1100)
         {
             ManualResetEvent shown = new ManualResetEvent(false);
-            ui = new Thread(() =>
+            ui.Invoke((Action)(() =>
             {
                 window = new Form();
                 window.ClientSize = new System.Drawing.Size(width, 60);
@@ -46,11 +71,8 @@ namespace Tests.Toolbar
                 toolbar.ShowDW(true);
                 // The browser opens its first page once its window shows, as the example host does.
                 window.Shown += delegate { object none = null, empty = ""; explorer.Navigate("about:blank", ref empty, ref empty, ref none, ref none); shown.Set(); };
-                Application.Run(window);
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.IsBackground = true;
-            ui.Start();
+                window.Show();
+            }));
             shown.WaitOne(20000);
             WaitFor(() => toolbar.isClientAttached, 20000);
         }
@@ -97,7 +119,6 @@ namespace Tests.Toolbar
         public void Dispose()
         {
             try { Ui(() => window.Close()); } catch (InvalidOperationException) { }
-            ui.Join(5000);
             // The server forgets the closed window, so the next one starts with its own widths.
             try { toolbar.remoteServer.pingClients(); } catch (Exception) { }
         }
@@ -109,6 +130,29 @@ namespace Tests.Toolbar
             public override void WriteLine(string value)
             {
                 if (value != null && value.StartsWith("NAVIGATE")) lock (Lines) Lines.Add(value);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Xvfb resets once its last client leaves and drops a client that connects meanwhile. Mono's
+    /// GDI+ opens and closes a connection just before WinForms opens its own, so a process that is
+    /// the display's only client fails now and then with "Could not open display". The tests hold
+    /// a connection of their own before any window or host process opens one.
+    /// </summary>
+    public static class XServer
+    {
+        [DllImport("libX11")]
+        static extern IntPtr XOpenDisplay(IntPtr name);
+
+        static IntPtr held;
+
+        public static void Hold()
+        {
+            for (int i = 0; i < 50 && held == IntPtr.Zero; i++)
+            {
+                held = XOpenDisplay(IntPtr.Zero);
+                if (held == IntPtr.Zero) Thread.Sleep(100);
             }
         }
     }

@@ -155,12 +155,15 @@ namespace Tests.Toolbar
             using (HostedToolbar second = open())
             {
                 restore = keepWidths(first);
+                open().Dispose();
                 foreach (Process p in Process.GetProcessesByName("ValdaRa")) ServerProcess.Stop(p);
                 HostedToolbar.WaitFor(() =>
                 {
                     try { return first.toolbar.remoteServer.getClientCount() >= 2; }
                     catch (Exception) { return false; }
                 }, 10000);
+                // A closed window's view does not attach to the new server.
+                System.Threading.Thread.Sleep(1500);
 
                 Assert.Single(Process.GetProcessesByName("ValdaRa"));
                 Assert.Equal(2, first.toolbar.remoteServer.getClientCount());

@@ -46,7 +46,7 @@ namespace SearchBar
 
         /// <summary>
         /// Checks the server every second; once it answers from another instance (restarted by
-        /// ServerListener), the client attaches to it again.
+        /// ServerListener), the client attaches to it again. It stops once its window is closed.
         /// </summary>
         public void startConnectionListener()
         {
@@ -58,7 +58,7 @@ namespace SearchBar
         private void runConnectionListener()
         {
             string serverUri = null;
-            while (true)
+            while (!_toolbar.IsDisposed)
             {
                 try
                 {
