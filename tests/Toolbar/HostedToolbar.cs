@@ -149,11 +149,7 @@ namespace Tests.Toolbar
 
         public static void Hold()
         {
-            for (int i = 0; i < 50 && held == IntPtr.Zero; i++)
-            {
-                held = XOpenDisplay(IntPtr.Zero);
-                if (held == IntPtr.Zero) Thread.Sleep(100);
-            }
+            if (held == IntPtr.Zero) held = XOpenDisplay(IntPtr.Zero);
         }
     }
 }
