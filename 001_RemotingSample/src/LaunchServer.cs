@@ -5,6 +5,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting;
 using System.Runtime.Serialization.Formatters;
 using System.Diagnostics;
+using System.Security.Principal;
 using System.Collections;
 using knownObject;
 
@@ -35,6 +36,8 @@ namespace RemotingSample
                     props["portName"] = "Server";
                     props["typeFilterLevel"] = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
                     props["exclusiveAddressUse"] = false;
+                    // only the user's own processes may connect
+                    props["authorizedGroup"] = WindowsIdentity.GetCurrent().Name;
 
                     new IpcChannel();
                     // Create IpcChannel with arguments
@@ -74,7 +77,7 @@ namespace RemotingSample
                 Console.WriteLine(e.Source);
                 Console.WriteLine();
                 Console.ReadLine();
-                return 0;
+                return 1;
             }
         }
 

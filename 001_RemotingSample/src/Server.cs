@@ -85,11 +85,23 @@ namespace RemotingSample
                 AsyncCallback RemoteCallback = new AsyncCallback(OurAsyncCallbackHandler);
 
                 IClient client;
+                List<object> deadClients = new List<object>();
                 // we make an async call to all clients (registered in our HashTable)
                 foreach (DictionaryEntry item in _clients)
                 {
                     client = (IClient)item.Value;
-                    if (client.getViewID() != viewID)
+                    int clientViewID;
+                    try
+                    {
+                        clientViewID = client.getViewID();
+                    }
+                    catch (Exception)
+                    {
+                        // client mort : on l'oublie après la diffusion
+                        deadClients.Add(item.Key);
+                        continue;
+                    }
+                    if (clientViewID != viewID)
                     {
                         // Make the remote async call.
                         ReceiveMessageEventHandler RemoteDelegate = client.ReceiveMessage;
@@ -99,6 +111,10 @@ namespace RemotingSample
                         
                         RemoteDelegate.BeginInvoke(message, RemoteCallback, MetaData);
                     }
+                }
+                foreach (object key in deadClients)
+                {
+                    _clients.Remove(key);
                 }
             }
         }
@@ -147,6 +163,7 @@ namespace RemotingSample
                     foreach (int cleClient in deadClientList)
                     {
                         Console.WriteLine("Destruction du Client " + _serverProperties.ViewIDDictionary[cleClient]);
+                        ClientID_By_ViewID.Remove(_serverProperties.ViewIDDictionary[cleClient]);
                         _serverProperties.clientDictionary.Remove(cleClient);
                         _serverProperties.ViewIDDictionary.Remove(cleClient);
                     }
@@ -167,7 +184,7 @@ namespace RemotingSample
                 return;
             }
             int clientViewId; 
-            lock (_serverProperties.clientDictionary)
+            lock (_clients)
             {
                 clientViewId = iClient.getViewID();
                 Console.WriteLine("Ajout d'un Client. ID : "+ clientViewId);
@@ -255,7 +272,7 @@ namespace RemotingSample
                 Console.WriteLine("Erreur de synchro, Mise a jour de la liste des client");
                 nbTry++;
                 pingClients();
-                if (nbTry <= MaxTry) { synchronize(); }
+                if (nbTry <= MaxTry) { synchronize(); } else { nbTry = 0; }
                     
             }   
 
@@ -293,7 +310,7 @@ namespace RemotingSample
                 Console.WriteLine("Erreur de synchro, Mise a jour de la liste des client");
                 nbTry++;
                 pingClients();
-                if (nbTry <= MaxTry) { synchronizeServiceSplitter(senderViewId, serviceSplitterLocation); }
+                if (nbTry <= MaxTry) { synchronizeServiceSplitter(senderViewId, serviceSplitterLocation); } else { nbTry = 0; }
             }
         }
 
@@ -329,7 +346,7 @@ namespace RemotingSample
                 Console.WriteLine("Erreur de synchro, Mise a jour de la liste des client");
                 nbTry++;
                 pingClients();
-                if (nbTry <= MaxTry) { synchronizeSearchSplitter(senderViewId, searchSplitterLocation); }
+                if (nbTry <= MaxTry) { synchronizeSearchSplitter(senderViewId, searchSplitterLocation); } else { nbTry = 0; }
             }
         }
 
@@ -377,7 +394,7 @@ namespace RemotingSample
                 Console.WriteLine("Erreur de synchro, Mise a jour de la liste des client");
                 nbTry++;
                 pingClients();
-                if (nbTry <= MaxTry) { synchronizeHistorySearch(senderViewId, senderProcessID, history); }
+                if (nbTry <= MaxTry) { synchronizeHistorySearch(senderViewId, senderProcessID, history); } else { nbTry = 0; }
             }
         }
 
@@ -413,6 +430,10 @@ namespace RemotingSample
                 if (nbTry <= MaxTry)
                 {
                     unlockSync();
+                }
+                else
+                {
+                    nbTry = 0;
                 }
             }
         
@@ -460,7 +481,7 @@ namespace RemotingSample
                 Console.WriteLine("Erreur de synchro, Mise a jour de la liste des client");
                 nbTry++;
                 pingClients();
-                if (nbTry <= MaxTry) { synchronizeSearchItem(senderViewId, senderProcessID, index); }
+                if (nbTry <= MaxTry) { synchronizeSearchItem(senderViewId, senderProcessID, index); } else { nbTry = 0; }
             }
 
         }
@@ -497,7 +518,7 @@ namespace RemotingSample
                 Console.WriteLine("Erreur de synchro, Mise a jour de la liste des client");
                 nbTry++;
                 pingClients();
-                if (nbTry <= MaxTry) { synchronizeService(senderViewId,serviceList); }
+                if (nbTry <= MaxTry) { synchronizeService(senderViewId,serviceList); } else { nbTry = 0; }
             }
  
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using knownObject;
 
 namespace Tests.Server
@@ -13,6 +14,7 @@ namespace Tests.Server
         public int viewId;
         public int processId;
         public bool failUpdates;
+        public int delay;
 
         public FakeClient(int viewId, int processId)
         {
@@ -25,6 +27,7 @@ namespace Tests.Server
         void record(string call)
         {
             lock (calls) { calls.Add(call); }
+            Thread.Sleep(delay);
             if (failUpdates) throw new InvalidOperationException(call);
         }
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Runtime.Remoting;
+using System.Threading;
 using RemotingSample;
 using Xunit;
 
@@ -23,6 +24,25 @@ namespace Tests.Server
 
             Assert.Equal(4, failing.calls.Count(c => c == "service 250"));
             Assert.Equal(2, server.getClientCount());
+        }
+
+        [Fact]
+        public void a_client_attaching_during_a_sync_waits_for_its_end()
+        {
+            global::RemotingSample.Server server = new global::RemotingSample.Server();
+            FakeClient sender = new FakeClient(1, 10), slow = new FakeClient(2, 20) { delay = 500 }, late = new FakeClient(3, 30);
+            foreach (FakeClient c in new[] { sender, slow, late }) RemotingServices.Marshal(c);
+            server.AttachClient(sender);
+            server.AttachClient(slow);
+
+            Thread sync = new Thread(() => server.synchronizeSearchSplitter(1, 300));
+            sync.Start();
+            Thread.Sleep(200);
+            server.AttachClient(late);
+            sync.Join();
+
+            Assert.Equal(new[] { "search 300" }, slow.calls);
+            Assert.Empty(late.calls);
         }
     }
 }

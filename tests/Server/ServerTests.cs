@@ -74,10 +74,16 @@ namespace Tests.Server
             remote.AttachClient(gone);
             RemotingServices.Disconnect(gone);
 
+            remote.SendMessage("bonjour", 3);
             remote.synchronizeSearchItem(1, 10, 1);
 
             Assert.Equal(1, remote.getClientCount());
             Assert.Empty(gone.calls);
+            // the same view comes back, and later views still attach
+            remote.AttachClient(new FakeClient(2, 20));
+            remote.AttachClient(new FakeClient(3, 30));
+            Assert.Equal(3, remote.getClientCount());
+            Assert.Contains("message bonjour", alive.calls);
         }
 
         [Fact]
