@@ -166,6 +166,57 @@ namespace Tests.Toolbar
         }
 
         /// <summary>
+        /// Each is reported and unlocks the browser: a url that can't be requested, and a post to a site
+        /// that asks for credentials at every attempt (the stored login is offered without a prompt).
+        /// </summary>
+        [Fact]
+        public void A_bad_url_and_refused_credentials_are_reported_and_a_post_sends_its_parameters()
+        {
+            string store = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".credentials-store");
+            using (new HostedToolbar())
+            using (HttpListener site = new HttpListener())
+            {
+                TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+                free.Stop();
+                site.Prefixes.Add(url);
+                site.Start();
+                List<string> received = new List<string>();
+                new Thread(() =>
+                {
+                    while (true)
+                    {
+                        HttpListenerContext c = site.GetContext();
+                        lock (received) received.Add(c.Request.HttpMethod + " " + new StreamReader(c.Request.InputStream).ReadToEnd());
+                        c.Response.StatusCode = 401;
+                        c.Response.Close();
+                    }
+                }) { IsBackground = true }.Start();
+                if (File.Exists(store)) File.Move(store, store + ".test");
+                try
+                {
+                    CredentialsDialog stored = new CredentialsDialog("Barre d'outils Orange", "", "") { Persist = true };
+                    stored.Show("user", "wrong", true);
+                    stored.Confirm(true);
+
+                    Assert.True(Request("http://[bad/toolbar.xml"), "a bad url was not reported");
+                    Controls.Browser browser = Controls.Browser.GetInstance();
+                    browser.@lock();
+                    browser.httpRequest(url, ControllerHttp(), true, "q=meteo");
+                    HostedToolbar.WaitFor(() => !browser.isLocked, 20000);
+                    Assert.False(browser.isLocked, "refused credentials were not reported");
+                    Assert.Equal(Enumerable.Repeat("POST q=meteo", 5), received);
+                }
+                finally
+                {
+                    File.Delete(store);
+                    if (File.Exists(store + ".test")) File.Move(store + ".test", store);
+                }
+            }
+        }
+
+        /// <summary>
         /// Runs a request through the browser as the controller does and waits for its report.
         /// </summary>
         static bool Request(string url)

@@ -38,15 +38,15 @@ namespace ToolsCsharp
         private bool _isPost;
         private string _param;
         /// <summary>
-        /// Counts callbacks that have already run. ResponseCallback starts a new attempt only while
-        /// this is below 4, so one instance makes at most five attempts in all.
+        /// Counts callbacks that have already run, each before it starts a new attempt, which it does
+        /// only while this is at most 4, so one instance makes at most five attempts in all.
         /// </summary>
-        private int nbRetries = 0;
+        private volatile int nbRetries = 0;
         /// <summary>
         /// Set once a final result has gone to onDone, or when the user cancels the credentials
         /// prompt. A set flag stops further retries from ResponseCallback.
         /// </summary>
-        private bool done = false;
+        private volatile bool done = false;
         /// <summary>
         /// Set by ResponseCallback after a 401 or 407 so that the next call to httpRequest prompts
         /// for proxy credentials before it sends.
@@ -58,9 +58,9 @@ namespace ToolsCsharp
 
 
         /// <summary>
-        /// Starts a GET without blocking and returns at once. The result comes later through
-        /// ResponseCallback on a thread-pool thread. Any exception thrown while the request is
-        /// being set up is swallowed, so onDone is never called in that case.
+        /// Starts the request (a POST of param when isPost) without blocking and returns at once.
+        /// The result comes later through ResponseCallback on a thread-pool thread. An exception
+        /// thrown while the request is being set up is reported to onDone as status 404.
         /// </summary>
         public void httpRequest(string url,ControllersWrapper.CHttpWrapper httpController,bool isPost,string param)
         {
@@ -69,8 +69,8 @@ namespace ToolsCsharp
                 if (needProxyInfo)
                 {
                     // Passing 1 keeps AlwaysDisplay off, so stored credentials are used silently
-                    // if the dialog accepts them. A cancelled dialog only sets done; the request
-                    // below is still sent.
+                    // if the dialog accepts them. A cancelled dialog sets done; the request below
+                    // is still sent, and its answer is reported.
                     bool rc = HttpRequest.proxyAuthent(1);
                     if (!rc) {
                         done = true;
@@ -90,12 +90,14 @@ namespace ToolsCsharp
                 }
                 
                 
-                // isPost and param are stored but not used here; the request goes out with the
-                // default method.
                 HttpWebRequest webReq = (HttpWebRequest)HttpWebRequest.Create(url);
                 // Adds the toolbar's stored cookies so the server sees the same session on every
                 // attempt.
                 SystemTools.setCookieRequest(ref webReq);
+                if (isPost)
+                {
+                    HttpRequest.setPost(webReq, param);
+                }
             
                 // Create an instance of the RequestState and assign the previous myHttpWebRequest
                 // object to its request field.
@@ -105,8 +107,18 @@ namespace ToolsCsharp
                 IAsyncResult result = (IAsyncResult)webReq.BeginGetResponse(new AsyncCallback(ResponseCallback), rs);
                 
             }
-            catch(Exception){
-
+            catch(Exception e){
+                Log.logException("Erreur dans AssyncRequest::request ", e);
+                Controls.Browser.GetInstance().isLocked = false;
+                byte[] data = new byte[1];
+                unsafe
+                {
+                    fixed (byte* p = data)
+                    {
+                        httpController.onDone(((Int32)404).ToString(), p, 0);
+                    }
+                }
+                done = true;
             }
                                 
         }
@@ -183,8 +195,10 @@ namespace ToolsCsharp
                 if (webResponse != null)
                 {
                     // Both 401 and 407 are treated as a proxy login request. done stays false, so
-                    // the retry at the end of this method sends again with the prompt.
-                    if (webResponse.StatusCode == HttpStatusCode.ProxyAuthenticationRequired || webResponse.StatusCode == HttpStatusCode.Unauthorized)
+                    // the retry at the end of this method sends again with the prompt; the last
+                    // attempt, or one sent after a cancelled prompt, reports its status below.
+                    if ((webResponse.StatusCode == HttpStatusCode.ProxyAuthenticationRequired || webResponse.StatusCode == HttpStatusCode.Unauthorized)
+                        && !done && nbRetries < 4)
                     {
                         Log.logMessage("DEBUG", "AssyncRequest::request: Proxy authent requested");
 
@@ -216,6 +230,7 @@ namespace ToolsCsharp
                         done = true;
 
                     }
+                    webResponse.Close();
                 }
               
             }
@@ -245,14 +260,13 @@ namespace ToolsCsharp
                 
             }
 
-            // Only the first five attempts may start a new one. A WebException without a response
+            // Only the first four attempts may start a new one. A WebException without a response
             // leaves done false, so it also leads to a retry.
-            if (!done&&nbRetries<4)
+            nbRetries++;
+            if (!done&&nbRetries<=4)
             {
                 httpRequest(_url, _httpController, _isPost, _param);
             }
-
-            nbRetries++;
 
         }
 
@@ -280,7 +294,7 @@ namespace ToolsCsharp
             
             // Blocking version. It makes at most four attempts. Each attempt either ends the loop
             // or, after a 401 or 407, sets needProxyAuthent so that the next attempt prompts
-            // first.
+            // first; the last attempt reports what it got.
             bool requestDone = false;
             int nbRetries = 0;
             bool needProxyAuthent = false; 
@@ -298,7 +312,7 @@ namespace ToolsCsharp
                         if (!rc)
                         {
                             // The user cancelled the prompt. The request is still sent once more,
-                            // and requestDone stops the loop after that.
+                            // its answer is reported and requestDone stops the loop after that.
                             requestDone = true;
                         }
                     }
@@ -311,6 +325,10 @@ namespace ToolsCsharp
                     webReq.Credentials = CredentialCache.DefaultCredentials;
                     
                     SystemTools.setCookieRequest(ref webReq);
+                    if (isPost)
+                    {
+                        setPost(webReq, param);
+                    }
                     
 
                     HttpWebResponse webResponse = (HttpWebResponse)webReq.GetResponse();
@@ -364,15 +382,17 @@ namespace ToolsCsharp
                     requestDone = true;
 
                 }            
-                catch(WebException e)
+                // The last attempt that got no answer falls to the catch below and is reported as 404.
+                catch(WebException e) when (e.Response != null || nbRetries < 3)
                 {
                     HttpWebResponse webResponse = (HttpWebResponse)e.Response;
 
                     if (webResponse != null)
                     {
-                        // No onDone is sent for 401 or 407. If all four attempts end this way, the
-                        // caller gets no callback at all.
-                        if ((webResponse.StatusCode == HttpStatusCode.ProxyAuthenticationRequired) || (webResponse.StatusCode == HttpStatusCode.Unauthorized))
+                        // No onDone is sent for 401 or 407 while an attempt is left; the last one,
+                        // or one sent after a cancelled prompt, reports its status below.
+                        if (((webResponse.StatusCode == HttpStatusCode.ProxyAuthenticationRequired) || (webResponse.StatusCode == HttpStatusCode.Unauthorized))
+                            && !requestDone && nbRetries < 3)
                         {
                             Log.logMessage("DEBUG", "httpRequest::request: Proxy authent requested");
 
@@ -394,6 +414,7 @@ namespace ToolsCsharp
                             requestDone = true;
 
                         }
+                        webResponse.Close();
                     }
               
                 }
@@ -416,6 +437,21 @@ namespace ToolsCsharp
                 }
             }
         
+        }
+
+        /// <summary>
+        /// Makes the request a POST whose body is param, form-encoded.
+        /// </summary>
+        static public void setPost(HttpWebRequest webReq, string param)
+        {
+            byte[] body = System.Text.Encoding.UTF8.GetBytes(param);
+            webReq.Method = "POST";
+            webReq.ContentType = "application/x-www-form-urlencoded";
+            webReq.ContentLength = body.Length;
+            using (Stream requestStream = webReq.GetRequestStream())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
         }
 
         /// <summary>
@@ -652,6 +688,7 @@ namespace ToolsCsharp
 
                             requestDone = true;
                         }
+                        webResponse.Close();
                     }
               
                 }
@@ -730,6 +767,7 @@ namespace ToolsCsharp
 
                             requestDone = true;
                         }
+                        webResponse.Close();
                     }
 
                 }
@@ -758,11 +796,10 @@ namespace ToolsCsharp
             {
                 string domainAndMore = match.Groups[2].Value;
 
-                // The port is checked first, because a port always comes before the path. A colon
-                // that appears only in the path would also cut the host here.
+                // The host ends at its port's colon, or at the path or query when these come first.
                 if (domainAndMore.IndexOf(':') > 0)
                 {
-                    regExResult = new Regex(@"^(.*?):.*$",
+                    regExResult = new Regex(@"^(.*?)[:/?].*$",
                        RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
                     Match regexMatch = regExResult.Match(domainAndMore);
