@@ -250,6 +250,9 @@ namespace Tests.Toolbar
                 PressArrow(host, host.toolbar.servicesChevronButton);
                 Assert.All(host.Ui(() => host.toolbar.serviceChevron.chevronFlowLayoutPanel.Controls.Cast<Control>().ToArray()),
                     c => Assert.True(host.Ui(() => c.Width >= TextRenderer.MeasureText(c.Text, c.Font).Width), c.Text + " " + c.Width));
+                // The menu widened its entries; an entry comes back once its own width fits.
+                Resize(host, 800);
+                Assert.Equal("shop,sport", Chevrons(host)[0]);
                 Resize(host, 1100);
                 Assert.Equal(wide, Chevrons(host));
                 Assert.Equal("", wide[1]);

@@ -115,11 +115,15 @@ namespace Tests.Toolbar
                     Assert.Equal("", SystemTools.getUriCookieContainer("http://127.0.0.1:8642/", "PORTAL_SESSION"));
 
                     UltraButton mail = Graphic(host, "mail");
+                    // The flash thread may not touch the button, as Windows Forms checks under a debugger.
+                    Control.CheckForIllegalCrossThreadCalls = true;
                     Click(host, "flash");
                     HostedToolbar.WaitFor(() => host.Ui(() => mail.Appearance == mail.HotTrackAppearance), 2000);
                     Assert.True(host.Ui(() => mail.Appearance == mail.HotTrackAppearance), "flash on");
                     HostedToolbar.WaitFor(() => host.Ui(() => mail.Appearance != mail.HotTrackAppearance), 2000);
                     Assert.True(host.Ui(() => mail.Appearance != mail.HotTrackAppearance), "flash off");
+                    HostedToolbar.WaitFor(() => host.Ui(() => mail.Appearance == mail.HotTrackAppearance), 2000);
+                    Assert.True(host.Ui(() => mail.Appearance == mail.HotTrackAppearance), "flash on again");
                     ((Controls.Button)tb.widgetFactory.getWidgetById("mail")).stopFlash();
 
                     File.WriteAllText(history, kept ?? "");
@@ -129,6 +133,7 @@ namespace Tests.Toolbar
                 }
                 finally
                 {
+                    Control.CheckForIllegalCrossThreadCalls = false;
                     if (kept != null)
                         File.WriteAllText(history, kept);
                 }

@@ -50,7 +50,11 @@ namespace Controls
     /// Read by the flash thread and cleared by stopFlash; the loop checks it only between 800 ms
     /// sleeps, so stopping can lag by up to one sleep.
     /// </summary>
-    private bool flashing = false;
+    private volatile bool flashing = false;
+    /// <summary>
+    /// The flash thread started last; an earlier one still sleeping ends at its next check.
+    /// </summary>
+    private volatile Thread threadFlash;
 
     public Button() { }
     public Button(Toolbar _toolbar) : base(_toolbar) { }
@@ -135,7 +139,7 @@ namespace Controls
 
     /// <summary>
     /// Runs on its own thread and alternates the hover look every 800 ms, for at most one minute or
-    /// until flashing is cleared.
+    /// until flashing is cleared; the look is changed on the button's own thread.
     /// </summary>
     public void flash()
     {
@@ -144,11 +148,11 @@ namespace Controls
       DateTime start = DateTime.Now;
       Boolean OnOff = true;
 
-      while (flashing && start.AddMinutes(1) >= DateTime.Now)
+      while (flashing && threadFlash == Thread.CurrentThread && start.AddMinutes(1) >= DateTime.Now)
       {
         try
         {
-          simuleMouseHover(OnOff);
+          button.BeginInvoke((Action<bool>)simuleMouseHover, OnOff);
           OnOff = !OnOff;
         }
         catch (Exception) { }
@@ -157,14 +161,18 @@ namespace Controls
 
       // After an odd number of toggles the hover look is still showing, so the normal look is put
       // back.
-      if (!OnOff)
-        simuleMouseHover(false);
+      try
+      {
+        if (!OnOff)
+          button.BeginInvoke((Action<bool>)simuleMouseHover, false);
+      }
+      catch (Exception) { }
     }
 
     public void startFlash()
     {
       // Flag is set before Start so the loop does not exit on its first check.
-      Thread threadFlash = new Thread(flash);
+      threadFlash = new Thread(flash);
       flashing = true;
       threadFlash.Start();
     }
@@ -187,7 +195,8 @@ namespace Controls
 
       if (active)
       {
-        _restingAppearance = buttonAppearance;
+        if (buttonAppearance != hoverAppearance)
+          _restingAppearance = buttonAppearance;
         if (_buttonRolloverImage != null)
         {
           button.Appearance.Image = _buttonRolloverImage;
@@ -430,6 +439,7 @@ namespace Controls
       {
         UltraButton button = (UltraButton)widget;
 
+        Bitmap previous = _buttonImage;
         if (value.IndexOf("http") >= 0)
         {
           value = value.Substring(value.IndexOf("http"));
@@ -445,6 +455,8 @@ namespace Controls
 
         button.Appearance.Image = _buttonImage;
         button.Refresh();
+        if (previous != null)
+          previous.Dispose();
         return true;
       }
       catch (Exception e)

@@ -42,13 +42,27 @@ namespace Controls
         ~ChevronGlobal()
         {
             this.toolbar = null;
-            this.chevronFlowLayoutPanel.Controls.Clear();
-            this.chevronFlowLayoutPanel.Dispose();
-            this.menuListView.Controls.Clear();
-            this.menuListView.Dispose();
-            this.listOfButtonOldWidth.Clear();
+            // This runs on the finalizer thread: the menu's controls, when initChevron made them,
+            // are released on their own thread while their window is there.
+            try
+            {
+                if (this.chevronFlowLayoutPanel != null && this.menuListView.IsHandleCreated)
+                {
+                    this.menuListView.BeginInvoke((MethodInvoker)delegate
+                    {
+                        this.chevronFlowLayoutPanel.Controls.Clear();
+                        this.chevronFlowLayoutPanel.Dispose();
+                        this.menuListView.Controls.Clear();
+                        this.menuListView.Dispose();
+                    });
+                }
+            }
+            catch (Exception) { }
+            if (this.listOfButtonOldWidth != null)
+                this.listOfButtonOldWidth.Clear();
             this.listOfButtonOldWidth = null;
-            this.listOfButtonOldStyle.Clear();
+            if (this.listOfButtonOldStyle != null)
+                this.listOfButtonOldStyle.Clear();
             this.listOfButtonOldStyle = null;
             this.chevronButton = null;
             this.chevronWidth = 0;
@@ -306,9 +320,9 @@ namespace Controls
             int maxIndex = this.toolbar.orangeFlowLayoutPanelSettings.Controls.Count - 1;
             UltraButton b = (UltraButton)this.toolbar.orangeFlowLayoutPanelSettings.Controls[maxIndex];
             this.listOfButtonOldStyle.Add(b.StyleSetName);
-            b.StyleSetName = "Menu";
             int width = b.Width;
             this.listOfButtonOldWidth.Add(width);
+            b.StyleSetName = "Menu";
 
             this.updateChevronWidth(width);
 
@@ -327,7 +341,8 @@ namespace Controls
         {
             int maxIndex = this.chevronFlowLayoutPanel.Controls.Count - 1;
             UltraButton b = (UltraButton)this.chevronFlowLayoutPanel.Controls[maxIndex];
-            if (b.Width <= freeSpace)
+            // The saved width is compared, as chevronButton_DroppingDown may have widened the item.
+            if (this.listOfButtonOldWidth[maxIndex] <= freeSpace)
             {
                 // maxIndex is the position of the last control in the chevron, which matches the
                 // last entry in the saved lists, so the style saved when this button left the

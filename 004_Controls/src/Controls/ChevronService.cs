@@ -112,18 +112,30 @@ namespace Controls
          */
         ~ChevronService()
         {
-            // This runs on the finalizer thread and assumes initChevron ran. Otherwise the fields
-            // it uses are null.
+            // This runs on the finalizer thread: the menu's controls, when initChevron made them,
+            // are released on their own thread while their window is there.
             toolbar = null;
-            chevronFlowLayoutPanel.Controls.Clear();
-            chevronFlowLayoutPanel.Dispose();
+            try
+            {
+                if (chevronFlowLayoutPanel != null && menuListView.IsHandleCreated)
+                {
+                    menuListView.BeginInvoke((MethodInvoker)delegate
+                    {
+                        chevronFlowLayoutPanel.Controls.Clear();
+                        chevronFlowLayoutPanel.Dispose();
 
-            menuListView.Controls.Clear();
-            menuListView.Dispose();
+                        menuListView.Controls.Clear();
+                        menuListView.Dispose();
+                    });
+                }
+            }
+            catch (Exception) { }
 
-            listOfButtonOldWidth.Clear();
+            if (listOfButtonOldWidth != null)
+                listOfButtonOldWidth.Clear();
             listOfButtonOldWidth = null;
-            listOfButtonOldStyle.Clear();
+            if (listOfButtonOldStyle != null)
+                listOfButtonOldStyle.Clear();
             listOfButtonOldStyle = null;
 
             chevronButton = null;
@@ -387,9 +399,7 @@ namespace Controls
             if (chevronFlowLayoutPanel.HasChildren)
             {
                 Control itemIHM = null;
-                // Stops before index 0, so the first entry in the chevron keeps its old saved
-                // style.
-                for (Int32 i = chevronFlowLayoutPanel.Controls.Count - 1; i > 0; i--)
+                for (Int32 i = chevronFlowLayoutPanel.Controls.Count - 1; i >= 0; i--)
                 {
                     itemIHM = chevronFlowLayoutPanel.Controls[i];
                     Button widget = (Button)toolbar.widgetFactory.getWidgetByControl(itemIHM);
@@ -502,10 +512,10 @@ namespace Controls
                     // the Menu style may change the button's width.
                     this.listOfButtonOldStyle.Add(savedStyle);
 
-                    item.StyleSetName = "Menu";
                     Int32 savedWidth = item.Width;
                     this.listOfButtonOldWidth.Add(savedWidth);
                     this.updateChevronWidth(savedWidth);
+                    item.StyleSetName = "Menu";
 
                     this.chevronFlowLayoutPanel.Controls.Add(item);
                     this.chevronButton.Show();
@@ -537,9 +547,9 @@ namespace Controls
 		
 		
         		
-                    // A button comes back only if it fits entirely. Otherwise the free space is
-                    // returned unchanged.
-                    if (item.Width <= freeSpace)
+                    // A button comes back only if its saved width fits entirely (the drop-down may
+                    // have widened the item). Otherwise the free space is returned unchanged.
+                    if (listOfButtonOldWidth[index] <= freeSpace)
                     {
 			            toolbar.OrangeFlowLayoutPanelServices.Controls.Add(item);
                         Control lastItemIHM = toolbar.OrangeFlowLayoutPanelServices.Controls[toolbar.OrangeFlowLayoutPanelServices.Controls.Count - 1]; ;
@@ -550,8 +560,8 @@ namespace Controls
                         Button lastWidget = (Button)toolbar.widgetFactory.getWidgetByControl(lastItemIHM);
                         lastWidget.autosize();
                         lastItem.Refresh();
-                        // The entry at the same index in listOfButtonOldStyle is not removed here.
                         listOfButtonOldWidth.RemoveAt(index);
+                        listOfButtonOldStyle.RemoveAt(index);
 
                         freeSpace -= toolbar.OrangeFlowLayoutPanelServices.Controls[toolbar.OrangeFlowLayoutPanelServices.Controls.Count - 1].Width;
 
