@@ -168,6 +168,20 @@ namespace Tests.Toolbar
         }
 
         [Fact]
+        public void T4_a_drop_down_item_navigates_the_window_it_was_chosen_in()
+        {
+            using (HostedToolbar first = new HostedToolbar())
+            using (HostedToolbar second = new HostedToolbar())
+            {
+                UltraDropDownButton sport = (UltraDropDownButton)Control(first, "sport");
+                first.Ui(() => Protected(sport, "OnMouseEnter", EventArgs.Empty));
+                PressArrow(first, sport);
+                Click(first, first.Ui(() => Item(sport, "Football")));
+                Assert.Equal(Site + "sport/football.htm", first.Ui(() => first.toolbar.Explorer.IWebBrowser_get_LocationURL()));
+            }
+        }
+
+        [Fact]
         public void Rules_a_quick_second_click_after_the_popup_closed_is_swallowed_once()
         {
             using (HostedToolbar host = new HostedToolbar())

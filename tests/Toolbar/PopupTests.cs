@@ -135,6 +135,23 @@ namespace Tests.Toolbar
             }
         }
 
+        [Fact]
+        public void A_popup_action_of_a_window_shows_while_another_window_is_the_selected_one()
+        {
+            using (HostedToolbar first = new HostedToolbar())
+            {
+                Click(first, "mail");
+                using (HostedToolbar second = new HostedToolbar())
+                {
+                    // What a drop-down item's showWithPost action runs in the first window.
+                    WebPopup popup = (WebPopup)first.toolbar.widgetFactory.createWebPopup();
+                    first.Ui(() => { popup.setGeometry(0, 0, 300, 400); popup.showWithPost("http://127.0.0.1:8642/popup.htm", "", true); });
+                    Assert.True(first.Ui(() => popup.getPopup().Visible));
+                    first.Ui(() => popup.hide());
+                }
+            }
+        }
+
         /// <summary>Left of a popup shown by the button of that id, read as if it were in the given context.</summary>
         static int PlacedLeft(HostedToolbar host, WebPopup popup, string id, string context)
         {

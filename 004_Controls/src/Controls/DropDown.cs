@@ -58,13 +58,15 @@ namespace Controls
     }
 
     /// <summary>
-    /// Shows the rollover image on entry; mouseLeave puts back _buttonImage.
+    /// Runs the shared widget enter handling, then shows the rollover image; mouseLeave puts back
+    /// _buttonImage.
     /// </summary>
     private void dropDown_MouseEnterElement(object sender, UIElementEventArgs e)
     {
       try
       {
         UltraDropDownButton dropDown = (UltraDropDownButton)widget;
+        ultraWidget_MouseEnterElement(sender, e);
 
         if (_buttonRolloverImage != null)
         {
@@ -113,8 +115,10 @@ namespace Controls
       {
         UltraDropDownButton dropDown = (UltraDropDownButton)widget;
 
+        Bitmap previous = _buttonImage;
         _buttonImage = new Bitmap(value);
         dropDown.Appearance.Image = _buttonImage;
+        if (previous != null) previous.Dispose();
         dropDown.Refresh();
         return true;
       }

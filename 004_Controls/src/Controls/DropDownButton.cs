@@ -120,8 +120,10 @@ namespace Controls
       {
         UltraDropDownButton dropDown = (UltraDropDownButton)widget;
 
+        Bitmap previous = _buttonImage;
         _buttonImage = new Bitmap(value);
         dropDown.Appearance.Image = _buttonImage;
+        if (previous != null) previous.Dispose();
         dropDown.Refresh();
         return true;
       }

@@ -529,9 +529,7 @@ namespace Controls
                         UltraButton historyItem = new UltraButton();
                         historyItem.Click += new EventHandler((object sender, EventArgs e) =>
                         {
-                            // Tooltips are keyed by item text. A duplicate item makes the Add
-                            // below throw, which ends the build early, and that exception is
-                            // swallowed by the outer catch.
+                            // Tooltips are keyed by item text, which addToHistory keeps unique.
                             HistoryTooltipList[historyItem.Text].Hide();
                             editBox.Text = historyItem.Text;
                             if (this.isAutoSearchEnable)
@@ -590,11 +588,13 @@ namespace Controls
         private void _removeHistoryItems()
         {
             Log.logMessage("INOUT", "EditBox::_removeHistoryItems");
-            // Removes the buttons from the end and shrinks the panel by one item height per
-            // button. With 3 buttons, the height falls by 3 × ITEM_HEIGHT.
+            // Removes and disposes the buttons from the end and shrinks the panel by one item
+            // height per button. With 3 buttons, the height falls by 3 × ITEM_HEIGHT.
             for (int i = historyPanel.Controls.Count; i > 0; i--)
             {
+                System.Windows.Forms.Control removed = historyPanel.Controls[historyPanel.Controls.Count - 1];
                 historyPanel.Controls.RemoveAt(historyPanel.Controls.Count - 1);
+                removed.Dispose();
                 historyPanel.Height -= (int)menu.ITEM_HEIGHT;
             }
         }
@@ -647,7 +647,7 @@ namespace Controls
 
                     foreach (string item in items)
                     {
-                        if (item != "" && item != this.defaultText)
+                        if (item != "" && item != this.defaultText && !listOfHistoryItems.Contains(item))
                         {
                             listOfHistoryItems.Add(item);
                         }
@@ -842,8 +842,10 @@ namespace Controls
             {
                 // A missing or unreadable image file is ignored, and the button keeps its previous
                 // image.
+                Bitmap previous = _leftImage;
                 _leftImage = new Bitmap(SearchImage);
                 this.buttonLeft.Appearance.Image = _leftImage;
+                if (previous != null) previous.Dispose();
                 this.buttonLeft.CloseUp();
             }
             catch (Exception e)

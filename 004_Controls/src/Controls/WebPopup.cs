@@ -252,9 +252,10 @@ namespace Controls
 
                 // A button styled "Menu" sits in the services chevron, so the chevron is
                 // highlighted instead of the button.
-                if (_grabFocus && Browser.GetInstance().getToolbar(_viewId).selectedButton != null)
+                UltraButton targetButton = Browser.GetInstance().getToolbar(_viewId).selectedButton?.getGraphicalWidget() as UltraButton;
+                if (_grabFocus && targetButton != null)
                 {
-                    if (((UltraButton)(object)Browser.GetInstance().getSelectedToolbar().selectedButton.getGraphicalWidget()).StyleSetName != "Menu")
+                    if (targetButton.StyleSetName != "Menu")
                     {
                         _associatedButton = Browser.GetInstance().getToolbar(_viewId).selectedButton;
                         _associatedButton.toggleButtonStyle(true);
@@ -442,6 +443,7 @@ namespace Controls
 				    Browser.GetInstance().getToolbar(_viewId).lastAssociatedButton = _associatedButton;
 				    // Ticks / 10000 gives milliseconds, since a tick is 100 ns.
 				    Browser.GetInstance().getToolbar(_viewId).btnReleasedTimestamp = DateTime.UtcNow.Ticks / 10000;                    
+				    _associatedButton = null;
 			    }
 		    }
 		    catch(Exception e)
