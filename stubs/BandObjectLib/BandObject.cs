@@ -52,7 +52,8 @@ namespace BandObjectLib
         public void Navigate(string url, ref object flags, ref object targetFrame, ref object postData, ref object headers)
         {
             this.url = url;
-            object pd = postData is byte[] b ? Encoding.UTF8.GetString(b) : postData;
+            // As Internet Explorer, it sends post data only from a byte array: any other is dropped (a plain GET).
+            string pd = postData is byte[] b ? Encoding.UTF8.GetString(b) : "";
             Console.WriteLine("NAVIGATE url=" + url + " target=" + targetFrame + " flags=" + flags + " postData=" + pd);
             Console.Out.Flush();
             if (band == null) return;

@@ -1,9 +1,15 @@
-/* Stand-in for the kernel32/advapi32 calls of the toolbar's registry watch thread: real events, no registry keys. */
+/* Stand-in for the kernel32/advapi32 calls of the toolbar's registry watch thread: real events, and the keys of
+   HKEY_CURRENT_USER in Mono's registry (~/.mono/registry/CurrentUser, folders in lower case, values in values.xml). */
 #include <pthread.h>
 #include <stdlib.h>
 #include <stdint.h>
 #include <errno.h>
 #include <time.h>
+#include <stdio.h>
+#include <string.h>
+#include <ctype.h>
+#include <unistd.h>
+#include <sys/stat.h>
 
 typedef struct { pthread_mutex_t m; pthread_cond_t c; int manual, set; } event;
 
@@ -58,15 +64,67 @@ void *CloseHandle(event *e)
     return (void *)1;
 }
 
-/* No key exists here, as the watched path (a value name) has no key on Windows: ERROR_FILE_NOT_FOUND, null key. */
-void *RegOpenKey(void *key, const char *subKey, void **result)
+typedef struct { char path[1024]; } key;
+
+/* A key is its folder; a path that names no folder (a value, say) opens none: ERROR_FILE_NOT_FOUND, null key. */
+void *RegOpenKey(void *root, const char *subKey, void **result)
 {
-    if (result) *result = NULL;
-    return (void *)2;
+    key *k = calloc(1, sizeof *k);
+    struct stat st;
+    int n = snprintf(k->path, sizeof k->path, "%s/.mono/registry/CurrentUser/", getenv("HOME"));
+    for (; *subKey && n < (int)sizeof k->path - 1; subKey++)
+        k->path[n++] = *subKey == '\\' ? '/' : tolower((unsigned char)*subKey);
+    *result = NULL;
+    if (stat(k->path, &st) != 0 || !S_ISDIR(st.st_mode)) { free(k); return (void *)2; }
+    *result = k;
+    return NULL;
 }
 
-/* A null key is ERROR_INVALID_HANDLE; the event is never signalled. */
-int64_t RegNotifyChangeKeyValue(void *key, int watchSubTree, int32_t notifyFilter, void *regEvent, int async)
+int64_t RegCloseKey(key *k)
 {
-    return key ? 0 : 6;
+    free(k);
+    return 0;
+}
+
+/* The key's values as Mono last saved them. */
+static char *values(const char *path)
+{
+    char file[1100], *text = calloc(1, 65536);
+    snprintf(file, sizeof file, "%s/values.xml", path);
+    FILE *f = fopen(file, "rb");
+    if (f) { fread(text, 1, 65535, f); fclose(f); }
+    return text;
+}
+
+typedef struct { char path[1024]; char *seen; event *e; } watch;
+
+/* Mono saves a key's values a few seconds after they change: the file is read every 100 ms until it differs. */
+static void *watching(void *arg)
+{
+    watch *w = arg;
+    for (;;) {
+        usleep(100000);
+        char *now = values(w->path);
+        int same = strcmp(now, w->seen) == 0;
+        free(now);
+        if (!same) break;
+    }
+    SetEvent(w->e);
+    free(w->seen);
+    free(w);
+    return NULL;
+}
+
+/* Signals the event once, at the next change of the key's values (not of its subkeys); a null key is ERROR_INVALID_HANDLE. */
+int64_t RegNotifyChangeKeyValue(key *k, int watchSubTree, int32_t notifyFilter, event *regEvent, int async)
+{
+    pthread_t t;
+    if (!k) return 6;
+    watch *w = calloc(1, sizeof *w);
+    strcpy(w->path, k->path);
+    w->seen = values(k->path);
+    w->e = regEvent;
+    pthread_create(&t, NULL, watching, w);
+    pthread_detach(t);
+    return 0;
 }

@@ -89,6 +89,10 @@ namespace Tests.Toolbar
                 Assert.Equal(new[] { "Default", "Onglet" }, host.Ui(() => new[] { mail.StyleSetName, news.StyleSetName }));
                 Assert.Equal(new[] { "NAVIGATE url=" + Site + "account.htm target= flags= postData=from=toolbar&view=1" }, Click(host, Control(host, "account")));
                 Assert.Equal(new[] { "NAVIGATE url=" + Site + "weather.htm target= flags= postData=" }, Click(host, Control(host, "weather")));
+                // An action with a view id navigates in that view, whichever view the server holds as current.
+                host.toolbar.remoteServer.setCurrentViewID(0);
+                Assert.Equal(new[] { "NAVIGATE url=" + Site + "account.htm target= flags= postData=view=2" },
+                    HostedToolbar.Navigations(() => host.Ui(() => Browser.GetInstance().navigateWithPostViewID(Site + "account.htm", "", "view=2", host.toolbar.viewID))));
             }
         }
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Tests.Toolbar
@@ -26,6 +27,18 @@ namespace Tests.Toolbar
                 host.Ui(() => ((IButtonControl)tb.widgetFactory.getWidgetById("news").getGraphicalWidget()).PerformClick());
                 System.Threading.Thread.Sleep(500);
                 AllShown(host);
+            }
+        }
+
+        [Fact]
+        public void T1_a_load_time_the_browser_records_is_reset()
+        {
+            const string stats = @"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Ext\Stats\{C9A6357B-25CC-4BCF-96C1-78736985D412}\iexplore";
+            using (new HostedToolbar())
+            {
+                Registry.SetValue(stats, "LoadTimeArray", new byte[] { 1, 2, 3, 4 }, RegistryValueKind.Binary);
+                HostedToolbar.WaitFor(() => ((byte[])Registry.GetValue(stats, "LoadTimeArray", null))[0] == 7, 10000);
+                Assert.Equal(new byte[] { 7, 0, 0, 0 }, Registry.GetValue(stats, "LoadTimeArray", null));
             }
         }
 

@@ -105,6 +105,22 @@ namespace Tests.Toolbar
         }
 
         [Fact]
+        public void T8_a_narrower_window_takes_the_server_widths_its_panels_allow()
+        {
+            Action restore;
+            using (HostedToolbar first = new HostedToolbar(1300))
+            using (HostedToolbar second = new HostedToolbar())
+            {
+                restore = keepWidths(first);
+                System.Threading.Thread sync = new System.Threading.Thread(() => typeof(WeldeTor.Toolbar)
+                    .GetMethod("serverSync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(second.toolbar, null)) { IsBackground = true };
+                sync.Start();
+                Assert.True(sync.Join(10000));
+            }
+            restore();
+        }
+
+        [Fact]
         public void history_from_another_process_is_applied_once_and_not_sent_back()
         {
             using (HostedToolbar first = open())

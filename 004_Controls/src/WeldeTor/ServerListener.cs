@@ -50,7 +50,7 @@ namespace WeldeTor
             }
             catch (Exception ex)
             {
-
+                ToolsCsharp.Log.logException("ServerListener::launchServer", ex);
             }
         }
 
@@ -62,6 +62,7 @@ namespace WeldeTor
             check();
             listener = new Thread(new ThreadStart(this.run));
             listener.SetApartmentState(ApartmentState.STA);
+            listener.IsBackground = true;
             listener.Start();
 
         }
@@ -94,6 +95,10 @@ namespace WeldeTor
         {
             bool bFlag = false;
             Process[] proc = System.Diagnostics.Process.GetProcessesByName("ValdaRa");
+            foreach (Process p in proc)
+            {
+                p.Dispose();
+            }
             if (proc.Length < 1)
             {
                 bFlag = false;

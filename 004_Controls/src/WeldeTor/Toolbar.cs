@@ -211,8 +211,9 @@ namespace WeldeTor
                 }
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Log.logException("Toolbar::Toolbar", e);
             }
         }
         #endregion
@@ -357,11 +358,12 @@ namespace WeldeTor
                     //Create event
                     m_regKeyEvent = CreateEvent(IntPtr.Zero, false, false, null);
                     //Get handle to key you want to watch
-                    sKeyPath = @"Software\Microsoft\Windows\CurrentVersion\Ext\Stats\{C9A6357B-25CC-4BCF-96C1-78736985D412}\iexplore\LoadTimeArray";
+                    sKeyPath = @"Software\Microsoft\Windows\CurrentVersion\Ext\Stats\{C9A6357B-25CC-4BCF-96C1-78736985D412}\iexplore";
                     RegOpenKey(new IntPtr(unchecked((int)HKEY_CURRENT_USER)), sKeyPath, out hKey);
                     RegNotifyChangeKeyValue(hKey, true, (int)REG_NOTIFY_CHANGE_LAST_SET, m_regKeyEvent, true);
                     WaitForSingleObject(m_regKeyEvent, -1);
                     CloseHandle(m_regKeyEvent);
+                    RegCloseKey(hKey);
                     Registry.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Ext\Stats\{C9A6357B-25CC-4BCF-96C1-78736985D412}\iexplore", "LoadTimeArray", arrayCloseIE, Microsoft.Win32.RegistryValueKind.Binary);
                     Registry.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Ext\Stats\{C9A6357B-25CC-4BCF-96C1-78736985D412}\iexplore", "NavTimeArray", arrayCloseIE, Microsoft.Win32.RegistryValueKind.Binary);
                 }
@@ -383,6 +385,7 @@ namespace WeldeTor
                     Registry.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Ext\Stats\{C9A6357B-25CC-4BCF-96C1-78736985D412}\iexplore", "LoadTimeArray", arrayCloseIE, Microsoft.Win32.RegistryValueKind.Binary);
                     Registry.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Ext\Stats\{C9A6357B-25CC-4BCF-96C1-78736985D412}\iexplore", "NavTimeArray", arrayCloseIE, Microsoft.Win32.RegistryValueKind.Binary);
                     Thread startTbThread = new Thread(new ThreadStart(startToolbarThread));
+                    startTbThread.IsBackground = true;
                     startTbThread.Start();
                 }
                 catch (Exception e)
@@ -951,13 +954,23 @@ namespace WeldeTor
             int pw = remoteServer.getServicePanelWidth();
 
 
-            while (this.orangeServicesPanel.Width != pw || this.orangeSearchPanel.Width != sw)
+            while (this.orangeServicesPanel.Width != widthWithin(this.orangeServicesPanel, pw) || this.orangeSearchPanel.Width != widthWithin(this.orangeSearchPanel, sw))
             {
                 updatePanelWidth(sw, pw);
                 sw = remoteServer.getSearchPanelWidth();
                 pw = remoteServer.getServicePanelWidth();
                 Thread.Sleep(500);
             }
+        }
+
+        // The width a panel takes when given this one: its minimum and maximum sizes bound it.
+        private static int widthWithin(Control panel, int width)
+        {
+            if (panel.MaximumSize.Width > 0)
+            {
+                width = Math.Min(width, panel.MaximumSize.Width);
+            }
+            return Math.Max(width, panel.MinimumSize.Width);
         }
 
         public delegate void _updatePanelWidth(int SearchPanelWidth, int ServicePanelWidth);
@@ -1037,7 +1050,7 @@ namespace WeldeTor
                 {
                     Uri URI = new Uri(url);
 
-                    object myPostData = postData;
+                    object myPostData = System.Text.Encoding.UTF8.GetBytes(postData);
                     object myTarget = target;
 
                     object Flags = null;
@@ -1095,11 +1108,11 @@ namespace WeldeTor
             Log.logMessage("INOUT", "Toolbar::NavigateUrlPostData: url[" + url + "], postData[" + postData + "], target[" + target + "]");
             try
             {
-                if (this.remoteServer.getCurrentViewID() == this.viewID)
+                if (viewID == this.viewID)
                 {
                     Uri URI = new Uri(url);
 
-                    object myPostData = postData;
+                    object myPostData = System.Text.Encoding.UTF8.GetBytes(postData);
                     object myTarget = target;
 
                     object Flags = null;
@@ -1194,6 +1207,9 @@ namespace WeldeTor
 
         [DllImport("advapi32.dll")]
         private static extern long RegNotifyChangeKeyValue(IntPtr key, bool watchSubTree, int notifyFilter, IntPtr regEvent, bool async);
+
+        [DllImport("advapi32.dll")]
+        private static extern long RegCloseKey(IntPtr key);
 
         [DllImport("kernel32.dll")]
         private static extern long WaitForSingleObject(IntPtr handle, int timeOut);
