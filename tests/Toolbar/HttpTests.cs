@@ -141,12 +141,7 @@ namespace Tests.Toolbar
             using (new HostedToolbar())
             using (HttpListener site = new HttpListener())
             {
-                TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
-                free.Stop();
-                site.Prefixes.Add(url);
-                site.Start();
+                string url = Listen(site);
                 string sent = null;
                 new Thread(() =>
                 {
@@ -176,12 +171,7 @@ namespace Tests.Toolbar
             using (new HostedToolbar())
             using (HttpListener site = new HttpListener())
             {
-                TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
-                free.Stop();
-                site.Prefixes.Add(url);
-                site.Start();
+                string url = Listen(site);
                 List<string> received = new List<string>();
                 new Thread(() =>
                 {
@@ -214,6 +204,20 @@ namespace Tests.Toolbar
                     if (File.Exists(store + ".test")) File.Move(store + ".test", store);
                 }
             }
+        }
+
+        /// <summary>
+        /// Starts the site on a free port of 127.0.0.1; its url.
+        /// </summary>
+        static string Listen(HttpListener site)
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            site.Prefixes.Add(url);
+            site.Start();
+            return url;
         }
 
         /// <summary>
