@@ -89,8 +89,8 @@ namespace RemotingSample
         {
             Process currentprocess = Process.GetCurrentProcess();
 
-            Process[] processesCount = Process.GetProcessesByName(currentprocess.ProcessName);
-            foreach (Process p in processesCount)
+            Process[] processes = Process.GetProcessesByName(currentprocess.ProcessName);
+            foreach (Process p in processes)
             {
                 if (currentprocess.Id != p.Id)
                 {

@@ -246,8 +246,7 @@ namespace RemotingSample
 
         public int getClientCount()
         {
-            int count = _serverProperties.clientDictionary.Count;
-            return count;
+            return _serverProperties.clientDictionary.Count;
         }
 
         public void setServicePanelWidth(int servicePanelWidth)
