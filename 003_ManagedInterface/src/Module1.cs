@@ -569,10 +569,7 @@ internal partial class Module1
         StartupPending = false;
     }
 
-    /// <summary>
-    /// Resets RegisterProgressState.
-    /// </summary>
-    internal static void ResetInitProgressState() {
+    internal static void ResetRegisterProgressState() {
         RegisterProgressState = ModuleSupport.Progress.State.Uninitialized;
     }
 
@@ -584,10 +581,7 @@ internal partial class Module1
         UnloadProgressState = ModuleSupport.Progress.State.Uninitialized;
     }
 
-    /// <summary>
-    /// Resets InitProgressState.
-    /// </summary>
-    internal static void ResetRegisterProgressState() {
+    internal static void ResetInitProgressState() {
         InitProgressState = ModuleSupport.Progress.State.Uninitialized;
     }
 
@@ -940,9 +934,9 @@ internal partial class Module1
     internal static unsafe void* DeleteFacNode(std._Fac_node* node, uint flags) {
         DestroyFacNode(node);
         if ((flags & 1u) != 0u) {
-            delete((void*)node);
+            delete(node);
         }
-        return (void*)node;
+        return node;
     }
 
     internal static unsafe void _Facet_Register_m(std.locale.facet* facet) {
@@ -968,7 +962,7 @@ internal partial class Module1
         } finally {
             // If construction did not finish, the raw allocation is freed here so it is not lost.
             if (!constructed) {
-                delete((void*)node);
+                delete(node);
             }
         }
         FacetList = result;
@@ -1242,9 +1236,9 @@ internal partial class Module1
     internal static unsafe void* DestroyToolbarController(ToolbarController* controller, uint flags) {
         ToolbarController_Dtor(controller);
         if ((flags & 1u) != 0u) {
-            delete((void*)controller);
+            delete(controller);
         }
-        return (void*)controller;
+        return controller;
     }
 
     internal static unsafe std.WidgetFactoryMap.iterator* BeginIterator(std.WidgetFactoryMap* map, std.WidgetFactoryMap.iterator* iterator) {
@@ -1373,7 +1367,7 @@ internal partial class Module1
     }
 
     internal static unsafe void DeallocateAuxCont(std.AuxAllocator* allocator, std._Aux_cont* _Ptr, uint count) {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     /// <summary>
@@ -1624,7 +1618,7 @@ internal partial class Module1
     }
 
     internal static unsafe void DeallocateNode(std.NodeAllocator* allocator, std.TreeNodes._Node* _Ptr, uint count) {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static unsafe void DestroyNode(std.NodeAllocator* allocator, std.TreeNodes._Node* _Ptr) {
@@ -1719,7 +1713,7 @@ internal partial class Module1
 
     internal static unsafe void PlaceNodePointer(std.TreeNodes._Node** _Ptr, std.TreeNodes._Node** _Val) {
         // Placement new returns _Ptr itself, so the null test fails only when _Ptr is null.
-        std.TreeNodes._Node** slot = (std.TreeNodes._Node**)@new(4u, (void*)_Ptr);
+        std.TreeNodes._Node** slot = (std.TreeNodes._Node**)@new(4u, _Ptr);
         if (slot != null) {
             *slot = *_Val;
         }
@@ -1752,82 +1746,70 @@ internal partial class Module1
     }
 
     internal static unsafe void ButtonSetCaption(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         // The button binding is 16 bytes past the ButtonHandle that holds the managed button. All
         // Button* calls share this offset.
         GetButton((ButtonHandle*)((byte*)binding - 16)).setCaption(text);
     }
 
     internal static unsafe void ButtonSetHint(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         GetButton((ButtonHandle*)((byte*)binding - 16)).setHint(text);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ButtonSetImage(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         return GetButton((ButtonHandle*)((byte*)binding - 16)).setImage(text);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ButtonSetRolloverImage(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         return GetButton((ButtonHandle*)((byte*)binding - 16)).setRolloverImage(text);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ButtonSetBackgroundImage(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         return GetButton((ButtonHandle*)((byte*)binding - 16)).setBackgroundImage(text);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ButtonSetRolloverBackgroundImage(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         return GetButton((ButtonHandle*)((byte*)binding - 16)).setRolloverBackgroundImage(text);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ButtonSetIconBackgroundImage(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         return GetButton((ButtonHandle*)((byte*)binding - 16)).setIconBackgroundImage(text);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool ButtonSetIconRolloverBackgroundImage(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         return GetButton((ButtonHandle*)((byte*)binding - 16)).setIconRolloverBackgroundImage(text);
     }
 
     internal static unsafe void ButtonSetChevronItemCaption(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         GetButton((ButtonHandle*)((byte*)binding - 16)).setChevronItemCaption(text);
     }
 
     internal static unsafe void ButtonSetFontColor(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         GetButton((ButtonHandle*)((byte*)binding - 16)).setFontColor(text);
     }
 
     internal static unsafe void ButtonSetFontHoverColor(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         GetButton((ButtonHandle*)((byte*)binding - 16)).setFontHoverColor(text);
     }
 
     internal static unsafe void ButtonSetFontWeight(Bindings.ButtonBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         GetButton((ButtonHandle*)((byte*)binding - 16)).setFontWeight(text);
     }
 
@@ -1874,16 +1856,14 @@ internal partial class Module1
     }
 
     internal static unsafe void DropDownSetCaption(Bindings.DropDownBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         // The drop-down binding is 16 bytes past its DropDownHandle.
         GetDropDown((DropDownHandle*)((byte*)binding - 16)).setCaption(text);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool DropDownSetImage(Bindings.DropDownBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         return GetDropDown((DropDownHandle*)((byte*)binding - 16)).setImage(text);
     }
 
@@ -2097,21 +2077,18 @@ internal partial class Module1
     }
 
     internal static unsafe void MenuItemSetCaption(Bindings.MenuItemBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         // The menu-item binding is 16 bytes past its MenuItemHandle.
         GetMenuItem((MenuItemHandle*)((byte*)binding - 16)).setCaption(text);
     }
 
     internal static unsafe void MenuItemSetImage(Bindings.MenuItemBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         GetMenuItem((MenuItemHandle*)((byte*)binding - 16)).setImage(text);
     }
 
     internal static unsafe void MenuItemSetHint(Bindings.MenuItemBinding* binding, std.NativeValue* value) {
-        int length = (int)GetStringSize(value);
-        string text = new string(GetCString(value), 0, length, Encoding.UTF8);
+        string text = new string(GetCString(value), 0, (int)GetStringSize(value), Encoding.UTF8);
         GetMenuItem((MenuItemHandle*)((byte*)binding - 16)).setHint(text);
     }
 
@@ -2424,7 +2401,7 @@ internal partial class Module1
     }
 
     internal static unsafe void DeallocateListNode(std.ListNodeAllocator* allocator, std.ListNodes._Node* _Ptr, uint count) {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static unsafe void DestroyListNode(std.ListNodeAllocator* allocator, std.ListNodes._Node* _Ptr) {
@@ -2502,7 +2479,7 @@ internal partial class Module1
     }
 
     internal static unsafe void PlaceListNodePointer(std.ListNodes._Node** _Ptr, std.ListNodes._Node** _Val) {
-        std.ListNodes._Node** slot = (std.ListNodes._Node**)@new(4u, (void*)_Ptr);
+        std.ListNodes._Node** slot = (std.ListNodes._Node**)@new(4u, _Ptr);
         if (slot != null) {
             *slot = *_Val;
         }
@@ -2516,7 +2493,7 @@ internal partial class Module1
     }
 
     internal static unsafe void PlaceWidgetPointer(Bindings.WidgetBinding** _Ptr, Bindings.WidgetBinding** _Val) {
-        Bindings.WidgetBinding** slot = (Bindings.WidgetBinding**)@new(4u, (void*)_Ptr);
+        Bindings.WidgetBinding** slot = (Bindings.WidgetBinding**)@new(4u, _Ptr);
         if (slot != null) {
             *slot = *_Val;
         }

@@ -1,6 +1,6 @@
 namespace ControllersWrapper
 {
-	public partial class CMenuItemWrapper
+	public class CMenuItemWrapper
 	{
 		private unsafe ICMenuItem* iCMenuItem;
 		private unsafe IMenuItem* iMenuItem;

@@ -12,13 +12,13 @@ namespace ManagedInterface
         /// <summary>
         /// Each factory method takes the native-side wrapper plus context, type and id strings.
         /// </summary>
-        CSharpIButton createButton(ControllersWrapper.CButtonWrapper __unnamed000, string context, string typeOf, string id);
+        CSharpIButton createButton(ControllersWrapper.CButtonWrapper _CButtonWrapper, string context, string typeOf, string id);
 
-        CSharpIEditBox createEditBox(ControllersWrapper.CEditBoxWrapper __unnamed000, string context, string typeOf, string id);
+        CSharpIEditBox createEditBox(ControllersWrapper.CEditBoxWrapper _CEditBoxWrapper, string context, string typeOf, string id);
 
-        CSharpIDropDown createDropDown(ControllersWrapper.CDropDownWrapper __unnamed000, string context, string typeOf, string id);
+        CSharpIDropDown createDropDown(ControllersWrapper.CDropDownWrapper _CDropDownWrapper, string context, string typeOf, string id);
 
-        CSharpIDropDownButton createDropDownButton(ControllersWrapper.CDropDownButtonWrapper __unnamed000, string context, string typeOf, string id);
+        CSharpIDropDownButton createDropDownButton(ControllersWrapper.CDropDownButtonWrapper _CDropDownButtonWrapper, string context, string typeOf, string id);
 
         /// <summary>
         /// The factory is also the popup factory of its view.
