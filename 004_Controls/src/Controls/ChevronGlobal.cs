@@ -160,8 +160,7 @@ namespace Controls
         {
             if (!this.chevronButton.Visible)
             {
-                int width = buttonsWidth();
-                this.toolbar.orangeSettingCenterPanel.Width = width;
+                this.toolbar.orangeSettingCenterPanel.Width = buttonsWidth();
             }
         }
 
@@ -241,10 +240,9 @@ namespace Controls
         private void checkChevronItem()
         {
             int chevronCount = this.chevronFlowLayoutPanel.Controls.Count;
-            int panelSetting = this.toolbar.orangeFlowLayoutPanelSettings.Controls.Count;
-            int totalItemCount = chevronCount + panelSetting;
-            int freeSpace = 0;
-            freeSpace = evalFreeSpace();
+            int panelSettingCount = this.toolbar.orangeFlowLayoutPanelSettings.Controls.Count;
+            int totalItemCount = chevronCount + panelSettingCount;
+            int freeSpace = evalFreeSpace();
             // Nothing moves when there is spare room and the chevron is hidden, because no button
             // is waiting to come back.
             if (freeSpace <= 0 || this.chevronButton.Visible)
@@ -287,10 +285,9 @@ namespace Controls
         private int evalFreeSpace()
         {
 
-            int extraSpace = 0;
             int width = buttonsWidth();
             int settingSpace = GetSettingSpace();
-            extraSpace = settingSpace - width;
+            int extraSpace = settingSpace - width;
             if (this.toolbar.orangeServicesPanel.MinimumSize.Width <= this.toolbar.orangeServicesPanel.Width)
             {
                 extraSpace += this.toolbar.orangeServicesPanel.Width - this.toolbar.orangeServicesPanel.MinimumSize.Width;

@@ -35,7 +35,7 @@ namespace Controls
 
             item = new UltraButton();
             item.Text = button.getCaption();
-            item.Appearance.Image = (Image)button.getImage();
+            item.Appearance.Image = button.getImage();
             item.Width = button.getWidth();
             item.Height = button.getHeight();
             item.Click += new System.EventHandler(this.click);
@@ -67,10 +67,9 @@ namespace Controls
         public void setIndex(int _index)
         {
             indexItem = _index;
-            Control c = item as Control;
             // Appends the index to the caption every time it is called, so calling it twice adds
             // two numbers.
-            c.Text = c.Text + " " + indexItem.ToString();
+            item.Text = item.Text + " " + indexItem.ToString();
         }
 
     }
@@ -442,17 +441,15 @@ namespace Controls
         /// </summary>
         private void checkChevronItem()
         {
-            Int32 nItemsWindow = chevronFlowLayoutPanel.Controls.Count;
-            Int32 nItemsChevron = toolbar.OrangeFlowLayoutPanelServices.Controls.Count;
-            Int32 totalNbItems = nItemsChevron + nItemsWindow;
+            Int32 nItemsChevron = chevronFlowLayoutPanel.Controls.Count;
+            Int32 nItemsWindow = toolbar.OrangeFlowLayoutPanelServices.Controls.Count;
+            Int32 totalNbItems = nItemsWindow + nItemsChevron;
 
-            Int32 buttonsWidth = this.buttonsWidth();
-            Int32 freeSpace = toolbar.orangeServicesPanelCenter.Width - buttonsWidth;
+            Int32 freeSpace = toolbar.orangeServicesPanelCenter.Width - buttonsWidth();
 
             Int32 minWidth;
 
-            Size serviceSize = toolbar.orangeServicesPanel.MinimumSize;
-            minWidth = serviceSize.Width + toolbar.orangeSearchPanel.MinimumSize.Width
+            minWidth = toolbar.orangeServicesPanel.MinimumSize.Width + toolbar.orangeSearchPanel.MinimumSize.Width
                 + toolbar.orangeSplitterSearch.Width + toolbar.orangeSplitterServices.Width;
 
             // When the toolbar is no wider than the minimum of its panels, widths are not
@@ -552,7 +549,7 @@ namespace Controls
                     if (listOfButtonOldWidth[index] <= freeSpace)
                     {
 			            toolbar.OrangeFlowLayoutPanelServices.Controls.Add(item);
-                        Control lastItemIHM = toolbar.OrangeFlowLayoutPanelServices.Controls[toolbar.OrangeFlowLayoutPanelServices.Controls.Count - 1]; ;
+                        Control lastItemIHM = toolbar.OrangeFlowLayoutPanelServices.Controls[toolbar.OrangeFlowLayoutPanelServices.Controls.Count - 1];
                         
                         UltraButton lastItem = (UltraButton)toolbar.OrangeFlowLayoutPanelServices.Controls[toolbar.OrangeFlowLayoutPanelServices.Controls.Count - 1];
 

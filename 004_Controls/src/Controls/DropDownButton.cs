@@ -79,15 +79,11 @@ namespace Controls
 
     public void click(object sender, EventArgs e)
     {
-      UltraDropDownButton button = (UltraDropDownButton)widget;
-
       dropDownController.onClick();
     }
 
     public void onDropDown(Object sender, EventArgs e)
     {
-      UltraDropDownButton button = (UltraDropDownButton)widget;
-
       dropDownController.onDropDown();
     }
 
