@@ -104,7 +104,7 @@ namespace ToolsCsharp
                 RequestState rs = new RequestState();
                 rs.Request = webReq;
                 // Start the asynchronous request.
-                IAsyncResult result = (IAsyncResult)webReq.BeginGetResponse(new AsyncCallback(ResponseCallback), rs);
+                IAsyncResult result = webReq.BeginGetResponse(new AsyncCallback(ResponseCallback), rs);
                 
             }
             catch(Exception e){
@@ -115,7 +115,7 @@ namespace ToolsCsharp
                 {
                     fixed (byte* p = data)
                     {
-                        httpController.onDone(((Int32)404).ToString(), p, 0);
+                        httpController.onDone(404.ToString(), p, 0);
                     }
                 }
                 done = true;
@@ -249,7 +249,7 @@ namespace ToolsCsharp
                     {
                         // Any failure that is not a WebException carrying a response is reported
                         // to the caller as status 404.
-                        _httpController.onDone(((Int32)404).ToString(), p, 0);
+                        _httpController.onDone(404.ToString(), p, 0);
                     }
                 }
 
@@ -429,7 +429,7 @@ namespace ToolsCsharp
                         {
                             // Errors that come without an HTTP response, such as DNS or I/O
                             // failures, are reported as status 404.
-                            httpController.onDone(((Int32)404).ToString(), p, 0);
+                            httpController.onDone(404.ToString(), p, 0);
                         }
                     }
                     
@@ -475,7 +475,7 @@ namespace ToolsCsharp
             string password = "";
             // Starting at the earliest DateTime lets any entry match. The ">=" means that when
             // dates are equal, the later entry in the enumeration wins.
-            DateTime lastDate = new DateTime(1,1,1,0,0,0);
+            DateTime lastDate = DateTime.MinValue;
             Kerr.CredentialSet creds = new Kerr.CredentialSet( );
             try
             {
@@ -683,7 +683,6 @@ namespace ToolsCsharp
                         }
                         else
                         {
-                            byte[] data = new byte[1];
                             Log.logMessage("DEBUG", "httpRequest::request: Unexpected status recived: " + status);
 
                             requestDone = true;
@@ -695,7 +694,6 @@ namespace ToolsCsharp
                 catch (Exception e)
                 {
                     Log.logException("Erreur dans Tools::request ", e);
-                    byte[] data = new byte[1];
                     
                     requestDone = true;
                 }
@@ -762,7 +760,6 @@ namespace ToolsCsharp
                         }
                         else
                         {
-                            byte[] data = new byte[1];
                             Log.logMessage("DEBUG", "httpRequest::request: Unexpected status recived: " + status);
 
                             requestDone = true;
@@ -774,7 +771,6 @@ namespace ToolsCsharp
                 catch (Exception e)
                 {
                     Log.logException("Erreur dans Tools::request ", e);
-                    byte[] data = new byte[1];
 
                     requestDone = true;
                 }

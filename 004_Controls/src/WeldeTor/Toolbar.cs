@@ -246,7 +246,7 @@ namespace WeldeTor
                 isIPCAdressUnique = false;
 
                 Random rd = new Random();
-                int uniqueRd = (int)(((viewID) * Math.Abs(rd.Next(99999))) / Math.Abs(rd.Next(99999)));
+                int uniqueRd = ((viewID) * Math.Abs(rd.Next(99999))) / Math.Abs(rd.Next(99999));
                 BinaryClientFormatterSinkProvider clientSinkProvider2 = new BinaryClientFormatterSinkProvider();
                 BinaryServerFormatterSinkProvider serverSinkProvider = new BinaryServerFormatterSinkProvider();
                 serverSinkProvider.TypeFilterLevel =
@@ -361,7 +361,7 @@ namespace WeldeTor
                     sKeyPath = @"Software\Microsoft\Windows\CurrentVersion\Ext\Stats\{C9A6357B-25CC-4BCF-96C1-78736985D412}\iexplore";
                     RegOpenKey(new IntPtr(unchecked((int)HKEY_CURRENT_USER)), sKeyPath, out hKey);
                     RegNotifyChangeKeyValue(hKey, true, (int)REG_NOTIFY_CHANGE_LAST_SET, m_regKeyEvent, true);
-                    WaitForSingleObject(m_regKeyEvent, -1);
+                    WaitForSingleObject(m_regKeyEvent, INFINITE);
                     CloseHandle(m_regKeyEvent);
                     RegCloseKey(hKey);
                     Registry.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Ext\Stats\{C9A6357B-25CC-4BCF-96C1-78736985D412}\iexplore", "LoadTimeArray", arrayCloseIE, Microsoft.Win32.RegistryValueKind.Binary);
@@ -409,7 +409,7 @@ namespace WeldeTor
             else
             {
                 Log.logMessage("DBG", "Toolbar::AddOrangeFlowLayoutPanelServices: Invoke Not Required");
-                Log.logMessage("DBG", "Toolbar::AddOrangeFlowLayoutPanelServices: VXT Adding control with name " + control.Name.ToString());
+                Log.logMessage("DBG", "Toolbar::AddOrangeFlowLayoutPanelServices: VXT Adding control with name " + control.Name);
                 this.OrangeFlowLayoutPanelServices.Controls.Add(control);
             }
         }
@@ -848,14 +848,14 @@ namespace WeldeTor
         private void runServerConenctionListener() {
             try
             {
-                bool _bool = false;
-                while (!_bool) {
+                bool connected = false;
+                while (!connected) {
                     if (!isServerInit)
                     {
                         InitRemoting();
                     }
 
-                    _bool = ConnectToserver();
+                    connected = ConnectToserver();
                    
                         Thread.Sleep(1000);
                     
