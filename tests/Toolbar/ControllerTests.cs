@@ -194,7 +194,7 @@ namespace Tests.Toolbar
                 UltraButton news = Control(host, "news");
                 Assert.Single(Click(host, news));
                 // The popup of the button closes as WebPopup.releaseButton records it.
-                Action released = () => host.Ui(() => { host.toolbar.lastAssociatedButton = widget; host.toolbar.btnReleasedTimestamp = DateTime.UtcNow.Ticks / 10000; });
+                Action released = () => host.Ui(() => { host.toolbar.lastAssociatedButton = widget; host.toolbar.btnReleasedTimestamp = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond; });
                 released();
                 Assert.Empty(Click(host, news));
                 Assert.Single(Click(host, news));

@@ -59,31 +59,31 @@ namespace Controls
             try
             {
                 _cookieListenerWrapper = cookieListenerWrapper;
-                string cookieName = "";
+                string host = "";
 
                 // A leading dot is dropped. A lone "." is kept, because Length must be over 1.
                 if ((domainCookie.Length > 1) && (domainCookie[0] == '.'))
                 {
-                    cookieName = domainCookie.Substring(1);
+                    host = domainCookie.Substring(1);
                 }
                 else
                 {
-                    cookieName = domainCookie;
+                    host = domainCookie;
                 }
 
                 int extPos;
 
                 // Drops the last label. Example: ".example.com" becomes "example.com", then
                 // "example", which is used in the cookie file pattern.
-                extPos = cookieName.LastIndexOf('.');
+                extPos = host.LastIndexOf('.');
 
                 if (extPos != -1)
                 {
-                    _domainCookieName = cookieName.Substring(0, extPos);
+                    _domainCookieName = host.Substring(0, extPos);
                 }
                 else
                 {
-                    _domainCookieName = cookieName;
+                    _domainCookieName = host;
                 }
 
                 _domainCookie = domainCookie;
@@ -180,9 +180,7 @@ namespace Controls
         /** Retrieve cookie from id_....[domain].txt file */
         private string[] getPermanent()
         {
-            string[] retour = _empty;
-            retour = initializeCookiePath();
-            return retour;
+            return initializeCookiePath();
         }
 
         /// <summary>
@@ -371,17 +369,17 @@ namespace Controls
         private string[] getCookieSession(string domain, string name)
         {
             string[] retour = _empty;
-            string cookieName;
+            string host;
             // The leading dot is dropped so the domain forms a valid http URI.
             if ((domain.Length > 1) && (domain[0] == '.'))
             {
-                cookieName = domain.Substring(1);
+                host = domain.Substring(1);
             }
             else
             {
-                cookieName = domain;
+                host = domain;
             }
-            string v = SystemTools.getUriCookieContainer(@"http://" + cookieName, name);
+            string v = SystemTools.getUriCookieContainer(@"http://" + host, name);
             if (v != "")
             {
                 // Padded to 8 entries, so check can compare indexes 1 to 7 the same way as for

@@ -555,8 +555,8 @@ namespace Controls
                         });
                         // Each button takes the full menu width minus 2 and one menu item's
                         // height.
-                        historyItem.Width = (int)menu.MENU_WIDHT - 2;
-                        historyItem.Height = (int)menu.ITEM_HEIGHT;
+                        historyItem.Width = menu.MENU_WIDHT - 2;
+                        historyItem.Height = menu.ITEM_HEIGHT;
                         historyItem.StyleSetName = "Menu";
                         historyItem.Text = item;
                         historyItem.Margin = new Padding(0, 0, 0, 0);
@@ -569,7 +569,7 @@ namespace Controls
                         catch (Exception e)
                         {
                         }
-                        this.historyPanel.Height = (itemno + 1) * (int)menu.ITEM_HEIGHT;
+                        this.historyPanel.Height = (itemno + 1) * menu.ITEM_HEIGHT;
                         historyPanel.Visible = true;
                     }
                     itemno++;
@@ -595,7 +595,7 @@ namespace Controls
                 System.Windows.Forms.Control removed = historyPanel.Controls[historyPanel.Controls.Count - 1];
                 historyPanel.Controls.RemoveAt(historyPanel.Controls.Count - 1);
                 removed.Dispose();
-                historyPanel.Height -= (int)menu.ITEM_HEIGHT;
+                historyPanel.Height -= menu.ITEM_HEIGHT;
             }
         }
 

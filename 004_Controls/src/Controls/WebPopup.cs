@@ -118,7 +118,7 @@ namespace Controls
 		    _align = 3;
 		    // Sets the toolbar's selectedButton, so the next placement reads this widget's
 		    // position.
-		    Button button = (Button)(object)Browser.GetInstance().getSelectedToolbar().widgetFactory.getWidgetById(id);
+		    Button button = (Button)Browser.GetInstance().getSelectedToolbar().widgetFactory.getWidgetById(id);
 		    Browser.GetInstance().getSelectedToolbar().selectedButton = button;
 
 		    // Positions the popup at the widget's bottom-left using the size from the last
@@ -130,8 +130,8 @@ namespace Controls
 		/// NON UTILISE
 		/// Si autoclose = true la fenetre est detruite a la prochaine modification du dom du document
 	    /// </summary>
-	    /// <param name="__p1"></param>
-	    public void setAutoClose(bool __p1)
+	    /// <param name="autoClose"></param>
+	    public void setAutoClose(bool autoClose)
 	    {
 	    }
 
@@ -330,7 +330,7 @@ namespace Controls
                 if (Browser.GetInstance().getToolbar(_viewId).orangeFlowLayoutPanelSettings.Controls.Count > 0)
                 {
                     UltraButton settingsIcon = (UltraButton)Browser.GetInstance().getToolbar(_viewId).orangeFlowLayoutPanelSettings.Controls[0];
-                    _associatedButton = (Button)(object)Browser.GetInstance().getToolbar(_viewId).widgetFactory.getWidgetByControl(settingsIcon);
+                    _associatedButton = (Button)Browser.GetInstance().getToolbar(_viewId).widgetFactory.getWidgetByControl(settingsIcon);
                     settingsIcon.StyleSetName = "OngletIconBg";
                 }
 
@@ -441,8 +441,7 @@ namespace Controls
 				    _associatedButton.toggleButtonStyle(false);
 				    Browser.GetInstance().getToolbar(_viewId).selectedButton = null;
 				    Browser.GetInstance().getToolbar(_viewId).lastAssociatedButton = _associatedButton;
-				    // Ticks / 10000 gives milliseconds, since a tick is 100 ns.
-				    Browser.GetInstance().getToolbar(_viewId).btnReleasedTimestamp = DateTime.UtcNow.Ticks / 10000;                    
+				    Browser.GetInstance().getToolbar(_viewId).btnReleasedTimestamp = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;                    
 				    _associatedButton = null;
 			    }
 		    }
