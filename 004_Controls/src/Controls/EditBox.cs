@@ -194,8 +194,8 @@ namespace Controls
                 }
                 else if (e.KeyCode == Keys.Back)
                 {
-                    string c = this.editBox.Text;
-                    if (c != "")
+                    string text = this.editBox.Text;
+                    if (text != "")
                     {
                         if (this.editBox.SelectionLength == 0)
                         {
@@ -204,16 +204,16 @@ namespace Controls
                             if (this.editBox.SelectionStart != 0)
                             {
                                 int selpos = this.editBox.SelectionStart - 1;
-                                c = c.Remove(selpos, 1);
-                                this.editBox.Text = c;
+                                text = text.Remove(selpos, 1);
+                                this.editBox.Text = text;
                                 this.editBox.SelectionStart = selpos;
                             }
                         }
                         else if (this.editBox.SelectionLength <= this.editBox.TextLength)
                         {
                             int selpos = this.editBox.SelectionStart;
-                            c = c.Remove(selpos, this.editBox.SelectionLength);
-                            this.editBox.Text = c;
+                            text = text.Remove(selpos, this.editBox.SelectionLength);
+                            this.editBox.Text = text;
                             this.editBox.SelectionStart = selpos;
                             this.editBox.SelectionLength = 0;
                         }

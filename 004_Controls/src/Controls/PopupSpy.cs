@@ -94,7 +94,7 @@ namespace Controls
             if (foreHWnd != _hWnd)
             {
                 Log.logMessage("DBG", "PopupSpy::spy: foreHWnd[" + foreHWnd + "]");
-                bool isExist = true;
+                bool isForeign = true;
                 int w = foreHWnd;
                 // Walks the owner chain up to the top; a 0 handle ends the walk.
                 while (w != 0)
@@ -102,11 +102,11 @@ namespace Controls
                     w = SystemTools.GetWindow(w, SystemTools.GW_OWNER);
                     if (w == _hWnd)
                     {
-                        isExist = false;
+                        isForeign = false;
                         break;
                     }
                 }
-                if (isExist)
+                if (isForeign)
                 {
                     Log.logMessage("DBG", "PopupSpy::spy: Hide Window");
                     // Clears the flag before hiding, so the loop ends and hide is called only
