@@ -289,7 +289,7 @@ namespace Tests.Toolbar
                 int by = (services - host.Ui(() => tb.orangeServicesPanel.MinimumSize.Width)) / 2;
                 Drag(host, tb.orangeSplitterServices, -by);
                 Assert.Equal(services - by, host.Ui(() => tb.orangeServicesPanel.Width));
-                // Not below the first three services and the chevron's side (first commit's rule).
+                // Not below the first three services and the chevron's side.
                 Drag(host, tb.orangeSplitterServices, -1000);
                 Assert.Equal(host.Ui(() => tb.orangeServicesPanel.MinimumSize.Width), host.Ui(() => tb.orangeServicesPanel.Width));
                 Assert.Equal(host.Ui(() => tb.OrangeFlowLayoutPanelServices.Controls.Cast<Control>().Take(3).Sum(c => c.Width + 1) + tb.orangeServicesPanelRightSide.Width + 15), host.Ui(() => tb.orangeServicesPanel.Width));

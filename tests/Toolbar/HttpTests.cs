@@ -17,8 +17,9 @@ using Xunit;
 namespace Tests.Toolbar
 {
     /// <summary>
-    /// T9 and T10 against the portal stand-in, started on a free port of 127.0.0.1 with a folder
-    /// holding a newer description (toolbar.xml) and the repository's own (same.xml).
+    /// The update request and the cookie watch against the portal stand-in, started on a free port
+    /// of 127.0.0.1 with a folder holding a newer description (toolbar.xml) and the repository's
+    /// own (same.xml).
     /// </summary>
     [Collection("2 toolbar")]
     public class HttpTests
