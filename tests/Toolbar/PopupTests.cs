@@ -202,14 +202,20 @@ namespace Tests.Toolbar
             using (HostedToolbar host = new HostedToolbar())
             {
                 WeldeTor.Toolbar tb = host.toolbar;
-                Click(host, "popup");
-                WebPopup popup = WebPopupManager.instance().getActiveWebPopup();
-                Thread.Sleep(400);
-                // A window the popup owns keeps it open.
-                Form owned = host.Ui(() => { Form f = new Form { Owner = popup.getPopup(), ShowInTaskbar = false }; f.Show(); f.Activate(); return f; });
-                Thread.Sleep(600);
+                WebPopup popup = null;
+                Form owned = null;
+                // What the toolbar logged meanwhile, the spy's checks among it, tells why the popup hid if it did.
+                string logged = Logged(() =>
+                {
+                    Click(host, "popup");
+                    popup = WebPopupManager.instance().getActiveWebPopup();
+                    Thread.Sleep(400);
+                    // A window the popup owns keeps it open.
+                    owned = host.Ui(() => { Form f = new Form { Owner = popup.getPopup(), ShowInTaskbar = false }; f.Show(); f.Activate(); return f; });
+                    Thread.Sleep(600);
+                });
                 Assert.Equal(host.Ui(() => (int)owned.Handle), SystemTools.GetForegroundWindow());
-                Assert.True(host.Ui(() => popup.getPopup().Visible));
+                Assert.True(host.Ui(() => popup.getPopup().Visible), logged);
                 host.Ui(() => owned.Close());
                 // Any other window hides it.
                 Form other = host.Ui(() => { Form f = new Form { ShowInTaskbar = false }; f.Show(); f.Activate(); return f; });
