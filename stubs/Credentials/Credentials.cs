@@ -82,6 +82,11 @@ public class CredentialsDialog
         Name = name ?? ""; Password = password ?? ""; SaveChecked = saveChecked;
         // Without AlwaysDisplay, a complete stored login is accepted without prompting.
         if (!AlwaysDisplay && Name != "" && Password != "") return DialogResult.OK;
+        // Mono's X11 driver keeps one caret for the whole process, and a form on a second interface thread
+        // frees it under the first one's drawing: the prompt opens on the thread of the windows already open.
+        Form open = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+        if (open != null && open.InvokeRequired)
+            return (DialogResult)open.Invoke((Func<DialogResult>)(() => Show(name, password, saveChecked)));
         // The system prompt leaves the caller's synchronization context alone; a form installs its own, which
         // nothing pumps once the form is closed, so the caller's is put back afterwards.
         var context = System.Threading.SynchronizationContext.Current;
