@@ -17,10 +17,13 @@ namespace Tests.Toolbar
     {
         static readonly string hostDir = Path.GetFullPath(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "example", "bin", "Debug", "net48"));
 
-        /// <summary>Ids of the running processes named ValdaRa (a process that has ended is not).</summary>
+        /// <summary>
+        /// Ids of the processes named ValdaRa as the server's single-instance check counts them: one that
+        /// has ended but that its parent has not reaped yet among them.
+        /// </summary>
         internal static int[] servers()
         {
-            return Process.GetProcessesByName("ValdaRa").Select(p => p.Id).Where(running).ToArray();
+            return Process.GetProcessesByName("ValdaRa").Select(p => p.Id).ToArray();
         }
 
         static bool running(int pid)
@@ -69,6 +72,8 @@ namespace Tests.Toolbar
             {
                 ServerProcess.Stop(host);
                 foreach (int pid in seen.Where(running)) ServerProcess.Stop(Process.GetProcessById(pid));
+                // The ended server, orphaned by the host, is listed until init reaps it: the next test starts with none.
+                waitFor(() => servers().Length == 0);
             }
         }
     }

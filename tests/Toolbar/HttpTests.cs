@@ -38,7 +38,8 @@ namespace Tests.Toolbar
                 try
                 {
                     Request(portal.Url + "toolbar.xml");
-                    HostedToolbar.WaitFor(() => File.ReadAllText(Repository) == portal.Newer);
+                    // The browser deletes the description before it moves the new one in its place.
+                    HostedToolbar.WaitFor(() => { try { return File.ReadAllText(Repository) == portal.Newer; } catch (IOException) { return false; } });
                     Assert.Equal(portal.Newer, File.ReadAllText(Repository));
                     Assert.Contains("GET /toolbar.xml 200", portal.Lines);
                     Assert.False(File.Exists(Repository + ".new"));
