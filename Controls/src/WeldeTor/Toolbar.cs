@@ -223,7 +223,7 @@ namespace WeldeTor
         {
             if (this.needInvoke())
             {
-                this.Invoke(new _showMessageBox(this.showMessageBox), new object[] { message });
+                this.getInvoker().Invoke(new _showMessageBox(this.showMessageBox), new object[] { message });
             }
             else
             {
@@ -470,7 +470,7 @@ namespace WeldeTor
 
             if (this.needInvoke()) // need invoke
             {
-                this.Invoke(new _updateHistorySearch(this.updateHistorySearch), new object[] { history });
+                this.getInvoker().Invoke(new _updateHistorySearch(this.updateHistorySearch), new object[] { history });
             }
             else
             {
@@ -872,7 +872,7 @@ namespace WeldeTor
             try {
                 if (this.needInvoke())
                 {
-                    return Convert.ToBoolean(this.Invoke(new _connectToServer(this.ConnectToserver)));
+                    return Convert.ToBoolean(this.getInvoker().Invoke(new _connectToServer(this.ConnectToserver)));
                 }
                 if (!isClientAttached)
                 {
