@@ -68,11 +68,15 @@ namespace ToolsCsharp
                 if (form == null)
                 {
                     // Without a window manager no form is active; the one holding the focus is.
-                    foreach (Form f in Application.OpenForms)
+                    // The interface thread adds and removes forms under this lock.
+                    lock (Application.OpenForms)
                     {
-                        if (f.ContainsFocus)
+                        foreach (Form f in Application.OpenForms)
                         {
-                            form = f;
+                            if (f.ContainsFocus)
+                            {
+                                form = f;
+                            }
                         }
                     }
                 }
