@@ -84,7 +84,8 @@ public class CredentialsDialog
         if (!AlwaysDisplay && Name != "" && Password != "") return DialogResult.OK;
         // Mono's X11 driver keeps one caret for the whole process, and a form on a second interface thread
         // frees it under the first one's drawing: the prompt opens on the thread of the windows already open.
-        Form open = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+        Form open;
+        lock (Application.OpenForms) open = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
         if (open != null && open.InvokeRequired)
             return (DialogResult)open.Invoke((Func<DialogResult>)(() => Show(name, password, saveChecked)));
         // The system prompt leaves the caller's synchronization context alone; a form installs its own, which
